@@ -1,0 +1,11 @@
+using UnityEngine;
+
+/// <summary>
+/// <para>POP UP</para>
+/// 
+/// 通信しています.
+/// </summary>
+public class ConnectingPopup : TorsatoBasePopup {
+
+
+}
