@@ -221,6 +221,6 @@ public class AlbumPopup : TorsatoBasePopup
 	
 	private void OnCloseStillPopup()
 	{
-		PopupController.CallPopup( ( ( GameDataManager.GameDatas.screen_portrait ) ? PopupController.ePopup.AlbumPopup : PopupController.ePopup.AlbumLandPopup ), null, null );
+		PopupController.CallPopup( ( ( GameDataManager.GameDatas.screen_portrait ) ? PopupController.ePopup.AlbumPopup_Portrait : PopupController.ePopup.AlbumPopup_Landscape ), null, null );
 	}
 }

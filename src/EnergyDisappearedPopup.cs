@@ -131,7 +131,7 @@ public class EnergyDisappearedPopup : TorsatoBasePopup {
 	{
 		m_pSoundMng.PlaySe( SoundManager.eSe.Decide );
         Hashtable args = null;
-        PopupController.CallPopup(GameDataManager.GameDatas.screen_portrait ? PopupController.ePopup.ShopPopupS : PopupController.ePopup.ShopPopupH, args, null);
+        PopupController.CallPopup(GameDataManager.GameDatas.screen_portrait ? PopupController.ePopup.ShopPopup_Portrait : PopupController.ePopup.ShopPopup_Landscape, args, null);
         Close();
 	}
 	#endregion

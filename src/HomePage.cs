@@ -153,9 +153,9 @@ public class HomePage : TorsatoBasePage
 		string[] data = null;
 		Vector2 portraitPos, landscapePos;
 
-		foreach( JSONObject json in texData.list )
+		foreach( JSONObject texJson in texData.list )
 		{
-			data = json.str.Split( '?' );
+			data = texJson.str.Split( '?' );
 			
 			if( data.Length > 2 ){
 				portraitPos = new Vector2( float.Parse( data[2].Replace( "px=", string.Empty ) ), float.Parse( data[3].Replace( "py=", string.Empty ) ) );

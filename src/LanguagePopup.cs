@@ -1,5 +1,6 @@
 using UnityEngine;
 using System.Collections;
+using Torsato.Lib;
 
 /// <summary>
 /// <para>POP UP</para>

@@ -143,7 +143,7 @@ public class MenuContentsCtrl : MonoBehaviour
 		{
 				if(Input.GetKeyDown(KeyCode.G))
 				{
-						this.m_pGameData.good_feeling += 1.0f;
+						this.m_pGameData.good_feeling += 1;
 				}
 
 				if(this.m_bIsMove)
@@ -250,7 +250,7 @@ public class MenuContentsCtrl : MonoBehaviour
 
 				this.m_pSoundMng.PlaySe (Torsato.Lib.SoundManager.eSe.Decide);
 
-				PopupController.CallPopup(m_pGameData.screen_portrait ? PopupController.ePopup.AlbumPortraitPopup : PopupController.ePopup.AlbumLandscapePopup);
+				PopupController.CallPopup(m_pGameData.screen_portrait ? PopupController.ePopup.AlbumPopup_Portrait : PopupController.ePopup.AlbumPopup_Landscape);
 				this.OnClickMenuBtn();
 		}
 
@@ -260,7 +260,7 @@ public class MenuContentsCtrl : MonoBehaviour
 				
 				this.m_pSoundMng.PlaySe (Torsato.Lib.SoundManager.eSe.Decide);
 
-				PopupController.CallPopup(m_pGameData.screen_portrait ? PopupController.ePopup.ShopPortraitPopup : PopupController.ePopup.ShopLandscapePopup);
+				PopupController.CallPopup(m_pGameData.screen_portrait ? PopupController.ePopup.ShopPopup_Portrait : PopupController.ePopup.ShopPopup_Landscape);
 				this.OnClickMenuBtn();
 		}
 
@@ -293,7 +293,7 @@ public class MenuContentsCtrl : MonoBehaviour
 
 				this.m_pSoundMng.PlaySe (Torsato.Lib.SoundManager.eSe.Decide);
 
-				PopupController.CallPopup(m_pGameData.screen_portrait ? PopupController.ePopup.ReturnTopPortrait : PopupController.ePopup.ReturnTopLandscape);
+				PopupController.CallPopup(m_pGameData.screen_portrait ? PopupController.ePopup.MenuPopup_Portrait : PopupController.ePopup.MenuPopup_Landscape);
 				if(m_bIsOpen) this.OnClickMenuBtn();
 		}
 

@@ -33,7 +33,7 @@ public class MenuPopup : TorsatoBasePopup {
 	{
 		base.Awake();
 
-        if (WowSystemManager.Instance.OrientationMode != WowSystemManager.eScreenOrientationMode.Particular)
+        if (WowSystemManager.Instance.OrientationMode != WowSystemManager.eOrientationMode.PORTRAIT_AND_LANDSCAPE)
         {
 			// 決められた縦横しかない場合
             ScreenOrientationContents.SetActive(false);
@@ -146,7 +146,7 @@ public class MenuPopup : TorsatoBasePopup {
 	public void OnClickSettingBtn()
 	{
 		m_pSoundMng.PlaySe( SoundManager.eSe.Decide );
-        PopupController.CallPopup(GameDataManager.GameDatas.screen_portrait ? PopupController.ePopup.SettingPopupS : PopupController.ePopup.SettingPopupH);
+        PopupController.CallPopup(GameDataManager.GameDatas.screen_portrait ? PopupController.ePopup.SettingPopup_Portrait : PopupController.ePopup.SettingPopup_Landscape);
 	}
 
     /// <summary>

@@ -127,6 +127,7 @@ public class ResourceLoader : MonoBehaviour {
         }
         else {
             string pDownloadPath = s_pServerRootPath + filePath;
+            System.IO.Directory.CreateDirectory(System.IO.Path.GetDirectoryName(pPath));
 
             using(WWW www = new WWW(pDownloadPath)) {
                 yield return www;

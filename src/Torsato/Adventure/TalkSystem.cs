@@ -878,7 +878,7 @@ namespace Torsato.Adventure{
 							{
 								Hashtable param = new Hashtable();
 								param.Add("select_data", loveSelectData);
-								TurningPointPopup tp = (TurningPointPopup)PopupController.CallPopup((m_pGameData.screen_portrait ? PopupController.ePopup.TurningPointPortraitPopup : PopupController.ePopup.TurningPointLandScapePopup), param, null);
+								TurningPointPopup tp = (TurningPointPopup)PopupController.CallPopup((m_pGameData.screen_portrait ? PopupController.ePopup.TurningPointPopup_Portrait : PopupController.ePopup.TurningPointPopup_Landscape), param, null);
 								tp.ChoseRoute += OnChoseLoveSelect;
 								return true;
 							}

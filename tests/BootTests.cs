@@ -1,0 +1,68 @@
+using System.Collections;
+using LitJson;
+using UnityEngine;
+using Xunit;
+
+/// <summary>GameManager's boot of the Home scene.</summary>
+public class BootTests {
+	[Fact]
+	public void FirstStartEndsOnTheHomePageWithTheRoutesAndSavedData() {
+		TestGame.Fresh();
+		HomePage page = TestGame.Boot();
+		Assert.False(GameManager.BootProcess);
+		Assert.False(GameManager.Instance.BootPopupCom.gameObject.activeSelf);
+		Transform contents = page.ScrollContentsParentTra;
+		Assert.Equal("Prologue", contents.Find("RouteThumb1/Name").GetComponent<UILabel>().text);
+		Assert.True(contents.Find("RouteThumb1/NowPlaying").GetComponent<UILabel>().enabled);
+		Assert.False(contents.Find("RouteThumb2/NowPlaying").GetComponent<UILabel>().enabled);
+		Assert.NotNull(contents.Find("RouteThumb3"));
+		GameData saved = JsonMapper.ToObject<GameData>(PlayerPrefs.GetString(WowSystemManager.GAME_DATA, string.Empty));
+		Assert.Equal(500, saved.tap_stamina);
+		Assert.NotEqual(string.Empty, saved.start_up_json_str);
+		Assert.NotNull(AndroidPurchaseMng.Instance);
+	}
+
+	static MessagePopup stoppedOn(string mode) {
+		TestGame.Fresh();
+		TestGame.Server.Mode = mode;
+		Application.LoadLevel("Home");
+		Runtime.RunUntil(() => PopupController.CurrentPopup is MessagePopup, 10);
+		Runtime.Wait(1);
+		Assert.Null(TestGame.Page<HomePage>());
+		Assert.True(GameManager.BootProcess);
+		return (MessagePopup)PopupController.CurrentPopup;
+	}
+
+	[Fact]
+	public void MaintenanceOrForcedUpdateStopsTheBootOnAMessage() {
+		MessagePopup popup = stoppedOn("maintenance");
+		Assert.Contains("maintenance", popup.MessageLbl.text);
+		Assert.False(popup.OKBtnObj.activeSelf);
+
+		popup = stoppedOn("forced_update");
+		Assert.True(popup.OKBtnObj.activeSelf);
+		popup.OnClickOKBtn();
+		Assert.Contains(GameDataManager.StoreUrl, Application.OpenedUrls);
+	}
+
+	[Fact]
+	public void WithoutAnAnswerSavedStartUpDataStillReachesHome() {
+		string dir = TestGame.Fresh();
+		TestGame.Boot();
+		GameDataManager.GameDatas.tap_stamina = 123;
+		GameDataManager.SaveData();
+
+		TestGame.Fresh();
+		System.IO.Directory.Delete(UnityEngine.Application.persistentDataPath, true);
+		Application.persistentDataPath = dir;
+		TestGame.Server.Mode = "error500";
+		TestGame.Boot();
+		Assert.Equal(123, GameDataManager.GameDatas.tap_stamina);
+
+		TestGame.Fresh();
+		TestGame.Server.Mode = "error500";
+		Application.LoadLevel("Home");
+		Assert.True(Runtime.RunUntil(() => PopupController.CurrentPopup is MessagePopup, 10));
+		Assert.Null(TestGame.Page<HomePage>());
+	}
+}

@@ -1,0 +1,68 @@
+using System;
+using System.Collections.Generic;
+using System.IO;
+using System.Reflection;
+using StubServer;
+using UnityEngine;
+using Xunit;
+
+[assembly: CollectionBehavior(DisableTestParallelization = true)]
+
+/// <summary>The game as the player joins it: a fresh data folder, the server stand-in, the scenes.</summary>
+public static class TestGame {
+	public static GameServer Server;
+
+	/// <summary>A new empty persistentDataPath, every engine object gone and the statics of a new start.</summary>
+	public static string Fresh() {
+		Runtime.Reset();
+		string dir = Path.Combine(Path.GetTempPath(), "game-test-" + Guid.NewGuid().ToString("N"));
+		Directory.CreateDirectory(dir);
+		Application.persistentDataPath = dir;
+		Application.OpenedUrls.Clear();
+		Application.QuitRequested = false;
+		SetStatic(typeof(GameManager), "s_bBooted", false);
+		GameManager.BootProcess = false;
+		GameDataManager.MaintenanceNow = false;
+		GameDataManager.MaintenanceInfo = null;
+		GameDataManager.ForcedUpdate = false;
+		GameDataManager.ForcedUpdateBundleVersion = string.Empty;
+		GameDataManager.start_up_json = null;
+		SetStatic(typeof(GameDataManager), "s_bCheckVersion", false);
+		SetStatic(typeof(GameDataManager), "s_sVersionCheckNum", 0);
+		Server = GameServer.Start(WowSystemManager.CurrentServerUrl);
+		Server.Mode = string.Empty;
+		Server.PendingShares = Server.PendingInvites = 0;
+		lock (Server.Received) Server.Received.Clear();
+		Player.Program.RegisterAll();
+		return dir;
+	}
+
+	/// <summary>Loads Home and runs frames until the home page is up.</summary>
+	public static HomePage Boot() {
+		Application.LoadLevel("Home");
+		Assert.True(Runtime.RunUntil(() => Page<HomePage>() != null, 30), "the boot reaches the home page");
+		Runtime.Frame();
+		return Page<HomePage>();
+	}
+
+	public static T Page<T>() where T : TorsatoBasePage {
+		foreach (GameObject go in Runtime.Objects) {
+			PageController pc = go.GetComponent<PageController>();
+			if (pc != null && pc.CurrentPage is T) return (T)pc.CurrentPage;
+		}
+		return null;
+	}
+
+	/// <summary>The API calls the server stand-in received on that path.</summary>
+	public static List<Dictionary<string, string>> Received(string path) {
+		List<Dictionary<string, string>> list = new List<Dictionary<string, string>>();
+		lock (Server.Received) {
+			foreach (KeyValuePair<string, Dictionary<string, string>> r in Server.Received) if (r.Key == path) list.Add(r.Value);
+		}
+		return list;
+	}
+
+	public static void SetStatic(Type type, string name, object value) {
+		type.GetField(name, BindingFlags.Static | BindingFlags.NonPublic | BindingFlags.Public).SetValue(null, value);
+	}
+}
