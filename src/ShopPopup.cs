@@ -19,6 +19,8 @@ public class ShopPopup : TorsatoBasePopup {
 
 	/** キーリスト. */
 	private string[] m_pKeys = new string[] { "energy_potion_small", "energy_potion_middle", "energy_potion_large", "energy_potion_extra_large" };
+	/** 購入中アイテムの回復量. */
+	private string m_pBuyRecoveryValue = string.Empty;
 
 
 	/** 足りない時に起動するタップジョイ. */
@@ -169,6 +171,7 @@ public class ShopPopup : TorsatoBasePopup {
 		}
 
 		selectIndex--;
+		m_pBuyRecoveryValue = AndroidPurchaseMng.ProductList [m_pKeys[selectIndex]].recovery_value;
 		AndroidPurchaseMng.Instance.BuyItem (m_pKeys[selectIndex]) ;
 		ConnectingImgObj.SetActive(true);
 	}
@@ -179,7 +182,7 @@ public class ShopPopup : TorsatoBasePopup {
 	private void OnPurchaseComplete() {
 		// ポップアップ.
 		Hashtable param = new Hashtable ();
-		param ["message_text"] = CommonResourceManager.GetLabelText ("label_stamina_recovery");
+		param ["message_text"] = string.Format (CommonResourceManager.GetLabelText ("label_stamina_recovery"), m_pBuyRecoveryValue);
 		PopupController.CallPopup (PopupController.ePopup.MessagePopup, param, null);
 
 		ConnectingImgObj.SetActive(false);

@@ -1,3 +1,4 @@
+using System;
 using UnityEngine;
 
 /// <summary>
@@ -5,19 +6,137 @@ using UnityEngine;
 /// </summary>
 public class TimeManager
 {
+	#region メンバ変数
 	private static TimeManager s_pInstance = new TimeManager();
 
 	public static TimeManager Instance { get { return s_pInstance; } }
 
-	// [energy] のボディ.
-	public void UpdateTime( long serverTime ) { }
-	public void UpdateTime() { }
-	public void ResetRecoveryTime() { }
-	public int GetAtRecoveryTime() { return 0; }
-	public bool CheckTimeRecovery() { return true; }
-	public string GetRecoveryTimeStr() { return string.Empty; }
-	public string GetNowTimeStr() { return string.Empty; }
-	public void SetShare() { }
-	public void SetDisableTimer() { }
-	public void SetEnableTimer() { }
+	/// <summary>
+	/// スタミナ回復までにかかる時間（秒）.
+	/// </summary>
+	public int RecoveryTime = 30 * 60;
+
+	/// <summary>
+	/// サーバー時刻とローカル時刻の差（秒）.
+	/// </summary>
+	private long m_lOffset;
+
+	/// <summary>
+	/// タイマーが有効か.
+	/// </summary>
+	private bool m_bTimerEnable = true;
+
+	private const string RECOVERY_TIME_KEY = "recovery_time";
+	private const string SHARE_TIME_KEY = "share_time";
+	#endregion
+
+	#region 時刻
+	/// <summary>
+	/// 現在のサーバー時刻（unix秒）.
+	/// </summary>
+	private long m_lNow { get { return DateTimeOffset.UtcNow.ToUnixTimeSeconds() + m_lOffset; } }
+
+	/// <summary>
+	/// 保存された回復時刻（unix秒、未設定なら0）.
+	/// </summary>
+	private long m_lRecoveryTime {
+		get {
+			long t;
+			return long.TryParse(PlayerPrefs.GetString(RECOVERY_TIME_KEY, string.Empty), out t) ? t : 0;
+		}
+	}
+
+	/// <summary>
+	/// unix秒をローカル時刻の "HH:mm" に.
+	/// </summary>
+	private static string toTimeStr( long time )
+	{
+		return DateTimeOffset.FromUnixTimeSeconds(time).LocalDateTime.ToString("HH:mm");
+	}
+
+	/// <summary>
+	/// サーバー時刻を受け取りローカル時刻との差を保持.
+	/// </summary>
+	public void UpdateTime( long serverTime )
+	{
+		m_lOffset = serverTime - DateTimeOffset.UtcNow.ToUnixTimeSeconds();
+	}
+	#endregion
+
+	#region スタミナ回復
+	/// <summary>
+	/// 毎フレーム: 回復時刻を過ぎてスタミナが0なら回復.
+	/// </summary>
+	public void UpdateTime()
+	{
+		if (m_bTimerEnable && GameDataManager.GameDatas.tap_stamina == 0 && CheckTimeRecovery())
+		{
+			GameDataManager.RecoveryStamina(GameDataManager.DefaultEnergy);
+		}
+	}
+
+	/// <summary>
+	/// 回復時刻を今から回復時間後に設定.
+	/// </summary>
+	public void ResetRecoveryTime()
+	{
+		PlayerPrefs.SetString(RECOVERY_TIME_KEY, (m_lNow + RecoveryTime).ToString());
+	}
+
+	/// <summary>
+	/// 回復までの残り秒数.
+	/// </summary>
+	public int GetAtRecoveryTime()
+	{
+		return (int)Math.Max(0, m_lRecoveryTime - m_lNow);
+	}
+
+	/// <summary>
+	/// 回復時刻を過ぎたか.
+	/// </summary>
+	public bool CheckTimeRecovery()
+	{
+		return m_lRecoveryTime <= m_lNow;
+	}
+
+	/// <summary>
+	/// 回復時刻 "HH:mm".
+	/// </summary>
+	public string GetRecoveryTimeStr()
+	{
+		return toTimeStr(m_lRecoveryTime);
+	}
+
+	/// <summary>
+	/// 現在時刻 "HH:mm".
+	/// </summary>
+	public string GetNowTimeStr()
+	{
+		return toTimeStr(m_lNow);
+	}
+
+	/// <summary>
+	/// シェアした時刻を保存.
+	/// </summary>
+	public void SetShare()
+	{
+		PlayerPrefs.SetString(SHARE_TIME_KEY, m_lNow.ToString());
+	}
+
+	/// <summary>
+	/// タイマー停止（アプリ中断）.
+	/// </summary>
+	public void SetDisableTimer()
+	{
+		m_bTimerEnable = false;
+	}
+
+	/// <summary>
+	/// タイマー再開（アプリ復帰）.
+	/// </summary>
+	public void SetEnableTimer()
+	{
+		m_bTimerEnable = true;
+	}
+	#endregion
 }

@@ -29,6 +29,8 @@ public static class TestGame {
 		GameDataManager.start_up_json = null;
 		SetStatic(typeof(GameDataManager), "s_bCheckVersion", false);
 		SetStatic(typeof(GameDataManager), "s_sVersionCheckNum", 0);
+		SetStatic(typeof(TimeManager), "s_pInstance", new TimeManager());
+		GameDataManager.ReviewPopupFlag = false;
 		Server = GameServer.Start(WowSystemManager.CurrentServerUrl);
 		Server.Mode = string.Empty;
 		Server.PendingShares = Server.PendingInvites = 0;

@@ -42,6 +42,9 @@ namespace Player {
 			boot.ProgressBarTex = Build.Tex("ProgressBar", progressBg.transform, 600, 20);
 			boot.GuideLbl = Build.Label("Guide", progressBg.transform);
 			boot.DownloadMiniGameMng = Build.Add<DownloadMiniGameManager>("DownloadMiniGame", go.transform);
+			boot.DownloadMiniGameMng.MiniGameObj = Build.Tex("TapTarget", boot.DownloadMiniGameMng.transform, 300, 300).gameObject;
+			boot.DownloadMiniGameMng.EnergyLbl = Build.Label("Energy", boot.DownloadMiniGameMng.MiniGameObj.transform);
+			boot.DownloadMiniGameMng.MiniGameObj.SetActive(false);
 			return boot;
 		}
 

@@ -13,11 +13,18 @@ namespace Player {
 		/// <summary>Every scene and prefab builder of the player.</summary>
 		public static void RegisterAll() {
 			HomeScene.Register();
+			AdventureScene.Register();
+			StoryEventPrefabs.Register();
+			EnergyPrefabs.Register();
+			MenuParts.Register();
+			ShopPrefabs.Register();
 		}
 
 		public static int Main(string[] args) {
 			Console.OutputEncoding = Encoding.UTF8;
-			StubServer.GameServer.Start(WowSystemManager.CurrentServerUrl);
+			if (args.Length > 0) Application.persistentDataPath = args[0];
+			StubServer.GameServer server = StubServer.GameServer.Start(WowSystemManager.CurrentServerUrl);
+			if (args.Length > 1) server.Mode = args[1];
 			RegisterAll();
 			Application.LoadLevel("Home");
 

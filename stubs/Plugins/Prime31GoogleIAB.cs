@@ -4,7 +4,7 @@ using System.Collections.Generic;
 using System.Text.Json;
 using UnityEngine;
 
-#pragma warning disable 0067 // billingNotSupported, queryInventoryFailed and purchaseCompleteAwaitingVerification are never raised
+#pragma warning disable 0067 // billingNotSupported and purchaseCompleteAwaitingVerification are never raised
 
 namespace Prime31 {
 	/// <summary>
@@ -39,15 +39,19 @@ namespace Prime31 {
 		}
 
 		/// <summary>
-		/// Asks for the listing of those products and the purchases owned: queryInventorySucceededEvent on the next frame
+		/// Asks for the listing of those products and the purchases owned: queryInventorySucceededEvent on the next frame,
+		/// queryInventoryFailedEvent when a product is not in the store's listing
 		/// </summary>
 		public static void queryInventory(string[] skus) {
 			Runtime.OnNextFrame(() => {
 				List<GoogleSkuInfo> listing = new List<GoogleSkuInfo>();
-				foreach(GoogleSkuInfo sku in s_pListing) {
-					if(Array.IndexOf(skus, sku.productId) != -1) {
-						listing.Add(sku);
+				foreach(string id in skus) {
+					GoogleSkuInfo sku = Array.Find(s_pListing, s => s.productId == id);
+					if(sku == null) {
+						GoogleIABManager.raiseQueryInventoryFailed("Error refreshing inventory (querying prices of items): unknown product " + id);
+						return;
 					}
+					listing.Add(sku);
 				}
 				GoogleIABManager.raiseQueryInventorySucceeded(new List<GooglePurchase>(s_pOwned), listing);
 			});
@@ -55,16 +59,16 @@ namespace Prime31 {
 
 		/// <summary>
 		/// Buys a product: purchaseSucceededEvent with the new purchase (then owned) when Pays is set,
-		/// else purchaseFailedEvent; "Item Already Owned" while an earlier purchase of it is not consumed
+		/// else purchaseFailedEvent; "Item Already Owned" (paid or not) while an earlier purchase of it is not consumed
 		/// </summary>
 		public static void purchaseProduct(string sku) {
 			Runtime.OnNextFrame(() => {
-				if(!Pays) {
-					GoogleIABManager.raisePurchaseFailed("User canceled: unpaid", 1);
-					return;
-				}
 				if(findOwned(sku) != null) {
 					GoogleIABManager.raisePurchaseFailed("Item Already Owned", 7);
+					return;
+				}
+				if(!Pays) {
+					GoogleIABManager.raisePurchaseFailed("User canceled: unpaid", 1);
 					return;
 				}
 				GooglePurchase purchase = new GooglePurchase(sku, ++s_sOrderCnt);
@@ -113,6 +117,10 @@ namespace Prime31 {
 
 		internal static void raiseQueryInventorySucceeded(List<GooglePurchase> purchases, List<GoogleSkuInfo> skus) {
 			queryInventorySucceededEvent?.Invoke(purchases, skus);
+		}
+
+		internal static void raiseQueryInventoryFailed(string error) {
+			queryInventoryFailedEvent?.Invoke(error);
 		}
 
 		internal static void raisePurchaseSucceeded(GooglePurchase purchase) {

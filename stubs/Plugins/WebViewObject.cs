@@ -43,6 +43,7 @@ public class WebViewObject : MonoBehaviour {
 		}
 		if(Url == url) {
 			Text = www.text;
+			Debug.Log("WebViewObject: " + url + " loaded (" + Text.Length + " chars)");
 		}
 	}
 

@@ -41,7 +41,7 @@ namespace UnityEngine {
 		public string text;
 	}
 
-	/// <summary>Registered prefabs, else text files of the Resources folder beside the program.</summary>
+	/// <summary>Registered prefabs, else font (.ttf) and text files of the Resources folder beside the program.</summary>
 	public static class Resources {
 		public static Object Load(string path) {
 			GameObject prefab = Runtime.Prefab(path);
@@ -49,6 +49,7 @@ namespace UnityEngine {
 			string dir = Path.GetDirectoryName(Path.Combine(AppContext.BaseDirectory, "Resources", path));
 			if (!Directory.Exists(dir)) return null;
 			foreach (string file in Directory.GetFiles(dir, Path.GetFileName(path) + ".*")) {
+				if (file.EndsWith(".ttf")) return new Font { name = Path.GetFileName(path) };
 				return new TextAsset { name = Path.GetFileName(path), text = File.ReadAllText(file) };
 			}
 			return null;

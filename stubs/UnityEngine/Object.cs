@@ -6,7 +6,8 @@ using System.Collections.Generic;
 namespace UnityEngine {
 	/// <summary>Base of every engine object; a destroyed one compares equal to null.</summary>
 	public class Object {
-		public string name;
+		string m_sName;
+		public virtual string name { get { return m_sName; } set { m_sName = value; } }
 		internal bool m_bDestroyed;
 
 		static bool isNull(Object o) { return ReferenceEquals(o, null) || o.m_bDestroyed; }
@@ -110,6 +111,11 @@ namespace UnityEngine {
 	/// <summary>A part of a GameObject.</summary>
 	public class Component : Object {
 		internal GameObject m_pGameObject;
+		/// <summary>The GameObject's name, as in Unity.</summary>
+		public override string name {
+			get { return m_pGameObject != null ? m_pGameObject.name : base.name; }
+			set { if (m_pGameObject != null) m_pGameObject.name = value; else base.name = value; }
+		}
 		public GameObject gameObject { get { return m_pGameObject; } }
 		public Transform transform { get { return m_pGameObject.transform; } }
 		public T GetComponent<T>() where T : class { return m_pGameObject.GetComponent<T>(); }

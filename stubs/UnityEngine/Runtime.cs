@@ -240,7 +240,6 @@ namespace UnityEngine {
 				if (c is Transform || c.m_bDestroyed) continue;
 				Component n = (Component)Activator.CreateInstance(c.GetType(), true);
 				n.m_pGameObject = go;
-				n.name = c.name;
 				if (c is Behaviour) ((Behaviour)n).m_bEnabled = ((Behaviour)c).m_bEnabled;
 				go.m_pComponents.Add(n);
 				map[c] = n;
@@ -281,7 +280,7 @@ namespace UnityEngine {
 				foreach (object o in (IList)v) l.Add(cloneValue(o, map));
 				return l;
 			}
-			if (v.GetType().IsSerializable && v.GetType().Assembly != typeof(object).Assembly) {
+			if (Attribute.IsDefined(v.GetType(), typeof(SerializableAttribute)) && v.GetType().Assembly != typeof(object).Assembly) {
 				object n = Activator.CreateInstance(v.GetType(), true);
 				copyFields(v, n, map);
 				return n;
@@ -359,6 +358,9 @@ namespace UnityEngine {
 
 		/// <summary>Destroys every object and forgets pending work (for tests).</summary>
 		public static void Reset() {
+			foreach (GameObject go in Objects) {
+				foreach (Component c in go.m_pComponents.ToArray()) if (c is MonoBehaviour) deactivate((MonoBehaviour)c, false);
+			}
 			foreach (GameObject go in Objects) {
 				go.m_bDestroyed = true;
 				foreach (Component c in go.m_pComponents) c.m_bDestroyed = true;

@@ -50,6 +50,10 @@ namespace Torsato.Lib
 		/// ファイル名ごとのシナリオSE.
 		/// </summary>
 		private Dictionary<string, AudioSource> m_pFileSeSources = new Dictionary<string, AudioSource>();
+		/// <summary>
+		/// 音源ごとの読み込み中のローダー (停止・一時停止で取り消す).
+		/// </summary>
+		private Dictionary<AudioSource, ResourceLoader> m_pLoading = new Dictionary<AudioSource, ResourceLoader>();
 		#endregion
 
 		private void Awake()
@@ -106,9 +110,9 @@ namespace Torsato.Lib
 			if( data.time > 0 ) StartCoroutine( stopAfter( source, data.time ) );
 		}
 
-		public void PauseSe( AudioData data ) { foreach( AudioSource s in seSources( data ) ) s.Pause(); }
+		public void PauseSe( AudioData data ) { foreach( AudioSource s in seSources( data ) ) { m_pLoading.Remove( s ); s.Pause(); } }
 		public void RestartSe( AudioData data ) { foreach( AudioSource s in seSources( data ) ) s.UnPause(); }
-		public void StopSe( AudioData data ) { foreach( AudioSource s in seSources( data ) ) s.Stop(); }
+		public void StopSe( AudioData data ) { foreach( AudioSource s in seSources( data ) ) { m_pLoading.Remove( s ); s.Stop(); } }
 
 		/// <summary>
 		/// データの名前のSE、名前がなければ全てのSE.
@@ -151,9 +155,9 @@ namespace Torsato.Lib
 			m_pBgmSource.Play();
 		}
 
-		public void PauseBgm() { m_pBgmSource.Pause(); }
+		public void PauseBgm() { m_pLoading.Remove( m_pBgmSource ); m_pBgmSource.Pause(); }
 		public void RestartBgm() { m_pBgmSource.UnPause(); }
-		public void StopBgm() { m_pBgmSource.Stop(); }
+		public void StopBgm() { m_pLoading.Remove( m_pBgmSource ); m_pBgmSource.Stop(); }
 		#endregion
 
 		/// <summary>
@@ -172,8 +176,11 @@ namespace Torsato.Lib
 		{
 			GameObject go = new GameObject( "audio loader" );
 			ResourceLoader loader = go.AddComponent<ResourceLoader>();
+			m_pLoading[ source ] = loader;
 			loader.AudioLoadEnd += ( seq, clip ) => {
-				if( clip == null || source == null ) return;
+				ResourceLoader pending;
+				if( clip == null || source == null || !m_pLoading.TryGetValue( source, out pending ) || pending != loader ) return;
+				m_pLoading.Remove( source );
 				source.clip = clip;
 				source.Play();
 			};
