@@ -33,7 +33,6 @@ public class AdventureTests {
 	}
 
 	static TextController text { get { return s_pTalk.TextControllerCom; } }
-	static GameData saved() { return JsonMapper.ToObject<GameData>(PlayerPrefs.GetString(WowSystemManager.GAME_DATA, string.Empty)); }
 
 	/// <summary>Taps the screen a frame at a time until the condition holds, noting each text shown.</summary>
 	static void tapUntil(System.Func<bool> cond) {
@@ -59,9 +58,9 @@ public class AdventureTests {
 		tap();
 		Assert.Equal("Second.", text.CurText);
 		tapUntil(() => Runtime.LoadedLevel == "Home");
-		Assert.Equal(500, saved().tap_stamina);
-		Assert.True(saved().read_prologue);
-		Assert.Equal(0, saved().action_index);
+		Assert.Equal(500, TestGame.Saved().tap_stamina);
+		Assert.True(TestGame.Saved().read_prologue);
+		Assert.Equal(0, TestGame.Saved().action_index);
 	}
 
 	[Fact]
@@ -180,8 +179,8 @@ public class AdventureTests {
 	public void ScenariosFollowOneAnotherAndTheRouteEndsHome() {
 		play("2", "<text:One.>", "<text:Two.><route_end>");
 		tapUntil("Two.");
-		Assert.Equal(2, saved().scenario_index);
-		Assert.Equal(0, saved().action_index);
+		Assert.Equal(2, TestGame.Saved().scenario_index);
+		Assert.Equal(0, TestGame.Saved().action_index);
 		tapUntil(() => PopupController.CurrentPopup is MessagePopup);
 		Runtime.Frame();
 		Assert.Equal("next scenario\ncomming soon !!", ((MessagePopup)PopupController.CurrentPopup).MessageLbl.text);
@@ -197,7 +196,7 @@ public class AdventureTests {
 		Assert.DoesNotContain("Never.", s_pSeen);
 		Assert.Equal(2, GameDataManager.GameDatas.scenario_index);
 		tapUntil(() => Runtime.LoadedLevel == "Home");
-		Assert.Equal(1, saved().scenario_index);
+		Assert.Equal(1, TestGame.Saved().scenario_index);
 	}
 
 	[Fact]

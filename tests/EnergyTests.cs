@@ -116,14 +116,10 @@ public class EnergyTests {
 		page.OnClickRouteThumb(page.ScrollContentsParentTra.Find("RouteThumb2").gameObject);
 		((MessagePopup)PopupController.CurrentPopup).OnClickOKBtn();
 		TalkSystem talk = null;
-		Assert.True(Runtime.RunUntil(() => (talk = find<TalkSystem>()) != null && talk.TextControllerCom.CurText != string.Empty, 30));
+		Assert.True(Runtime.RunUntil(() => (talk = TestGame.Find<TalkSystem>()) != null && talk.TextControllerCom.CurText != string.Empty, 30));
 		return talk;
 	}
 
-	static T find<T>() where T : Component {
-		foreach (GameObject go in Runtime.Objects) if (go.GetComponent<T>() != null) return go.GetComponent<T>();
-		return null;
-	}
 
 	/// <summary>Taps once the line is shown.</summary>
 	static void tap(TalkSystem talk) {
@@ -157,7 +153,7 @@ public class EnergyTests {
 		Assert.True(talk.CommandPnl.activeSelf && talk.HeaderContents.activeSelf);
 		Assert.Equal(0, GameDataManager.GameDatas.tap_stamina);
 
-		Assert.True(Runtime.RunUntil(() => find<ServerRequest>() == null, 5));
+		Assert.True(Runtime.RunUntil(() => TestGame.Find<ServerRequest>() == null, 5));
 		shift(1800);
 		Runtime.SendApplicationPause(true);
 		Runtime.Frame();

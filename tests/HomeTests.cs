@@ -8,7 +8,6 @@ using Xunit;
 public class HomeTests {
 	static string scenario(string route) { return Path.Combine(Application.persistentDataPath, "route", route, "scenario", "en", "1"); }
 	static string served(string route) { return File.ReadAllText(Path.Combine(System.AppContext.BaseDirectory, "Server", "data", "www", "route", route, "scenario", "en", "1")); }
-	static GameData saved() { return JsonMapper.ToObject<GameData>(PlayerPrefs.GetString(WowSystemManager.GAME_DATA, string.Empty)); }
 	static void reachAdventure() { Assert.True(Runtime.RunUntil(() => GameObject.Find("TalkSystem") != null, 10)); }
 
 	[Fact]
@@ -49,7 +48,7 @@ public class HomeTests {
 		reachAdventure();
 		Assert.Equal(served("1"), File.ReadAllText(scenario("1")));
 		Assert.Empty(GameDataManager.GameDatas.route_version_up_list);
-		Assert.Empty(saved().route_version_up_list);
+		Assert.Empty(TestGame.Saved().route_version_up_list);
 	}
 
 	[Fact]
@@ -70,7 +69,7 @@ public class HomeTests {
 		page.OnClickRouteThumb(page.ScrollContentsParentTra.Find("RouteThumb2").gameObject);
 		((MessagePopup)PopupController.CurrentPopup).OnClickOKBtn();
 
-		GameData data = saved();
+		GameData data = TestGame.Saved();
 		JSONObject routes = new JSONObject(data.start_up_json_str)["user"]["route"];
 		Assert.Equal("6", routes.list[0]["line"].str);
 		Assert.Equal("2", data.route_id);
@@ -100,7 +99,7 @@ public class HomeTests {
 			for (int t = 0; t < taps[i]; t++) game.OnClickTap();
 			game.TimeUp();
 			Assert.Equal(before + granted[i], GameDataManager.GameDatas.tap_stamina);
-			Assert.Equal(before + granted[i], saved().tap_stamina);
+			Assert.Equal(before + granted[i], TestGame.Saved().tap_stamina);
 			Assert.Equal(i + 1, finished);
 		}
 		game.OnClickTap();

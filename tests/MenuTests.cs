@@ -8,12 +8,7 @@ using Xunit;
 
 /// <summary>The story's menu and the popups it opens: album, mute, system menu, settings, language, orientation, invite, share.</summary>
 public class MenuTests {
-	static GameData saved() { return JsonMapper.ToObject<GameData>(PlayerPrefs.GetString(WowSystemManager.GAME_DATA, string.Empty)); }
 
-	static T find<T>() where T : Component {
-		foreach (GameObject go in Runtime.Objects) if (go.GetComponent<T>() != null && go.activeInHierarchy) return go.GetComponent<T>();
-		return null;
-	}
 
 	/// <summary>The story started from the home page, its menu up.</summary>
 	static MenuContentsCtrl start(int maxGoodFeeling = 0) {
@@ -22,7 +17,7 @@ public class MenuTests {
 		GameDataManager.GameDatas.max_good_feeling = maxGoodFeeling;
 		home.OnClickStartBtn();
 		MenuContentsCtrl menu = null;
-		Assert.True(Runtime.RunUntil(() => (menu = find<MenuContentsCtrl>()) != null, 20));
+		Assert.True(Runtime.RunUntil(() => (menu = TestGame.Find<MenuContentsCtrl>()) != null, 20));
 		Runtime.Wait(1);
 		return menu;
 	}
@@ -35,7 +30,7 @@ public class MenuTests {
 	/// <summary>The page the web view popup opened, once fetched.</summary>
 	static WebViewObject page(string text) {
 		WebViewObject web = null;
-		Assert.True(Runtime.RunUntil(() => (web = find<WebViewObject>()) != null && web.Text != null, 10));
+		Assert.True(Runtime.RunUntil(() => (web = TestGame.Find<WebViewObject>()) != null && web.Text != null, 10));
 		Assert.Contains(text, web.Text);
 		((WebViewPopup)PopupController.CurrentPopup).OnClickCloseBtn();
 		Runtime.Frame();
@@ -72,12 +67,12 @@ public class MenuTests {
 		GameDataManager.MessageFlag = GameDataManager.InviteFlag = GameDataManager.GoodFeelingGaugeFlag = false;
 		Application.LoadLevel("Adventure");
 		Runtime.Wait(1);
-		menu = find<MenuContentsCtrl>();
+		menu = TestGame.Find<MenuContentsCtrl>();
 		Assert.False(menu.MessageBtnObj.activeSelf || menu.InviteBtnObj.activeSelf || menu.GoodFeelingGaugeObj.activeSelf || menu.MenuBtnNewMarkTex.enabled);
 
 		menu.OnClickHomeBtn();
 		Assert.True(Runtime.RunUntil(() => TestGame.Page<HomePage>() != null, 10));
-		Assert.True(saved().read_prologue);
+		Assert.True(TestGame.Saved().read_prologue);
 	}
 
 	[Fact]
@@ -119,14 +114,14 @@ public class MenuTests {
 		Assert.Contains("SocialConnector.Share Social Connector https://github.com/anchan828/social-connector", log.ToString());
 
 		menu.OnClickMuteBtn();
-		Assert.True(saved().sound_mute);
+		Assert.True(TestGame.Saved().sound_mute);
 		Assert.True(SoundManager.Mute);
 		Assert.Same(CommonResourceManager.GetTexture(menu.MuteBtnOnKey), menu.MuteBtnTex.mainTexture);
 		menu.OnClickMuteBtn();
-		Assert.False(saved().sound_mute || SoundManager.Mute);
+		Assert.False(TestGame.Saved().sound_mute || SoundManager.Mute);
 		Assert.Same(CommonResourceManager.GetTexture(menu.MuteBtnOffKey), menu.MuteBtnTex.mainTexture);
 
-		MuteActiveCtrl ctrl = find<MuteActiveCtrl>();
+		MuteActiveCtrl ctrl = TestGame.Find<MuteActiveCtrl>();
 		UIButton btn = GameObject.Find("MuteBtn").GetComponent<UIButton>();
 		ctrl.CloseBtnPush();
 		Assert.False(btn.enabled || menu.MuteBtnTex.enabled);
@@ -166,9 +161,9 @@ public class MenuTests {
 		List<AudioSource> sources = new List<AudioSource>();
 		foreach (Component c in Runtime.Components(SoundManager.Instance.gameObject)) if (c is AudioSource) sources.Add((AudioSource)c);
 		Assert.Equal(new[] { 0.333f, 0.805f, 0.1f }, new[] { sources[0].volume, sources[1].volume, sources[2].volume });
-		Assert.Equal(0.5, saved().bgm_volume);
+		Assert.Equal(0.5, TestGame.Saved().bgm_volume);
 		sp.OnClickCloseBtn();
-		GameData data = saved();
+		GameData data = TestGame.Saved();
 		Assert.Equal(new[] { 0.33, 0.81, 0.1 }, new[] { data.bgm_volume, data.se_volume, data.voice_volume });
 
 		GameDataManager.RecommendFlag = false;
@@ -181,7 +176,7 @@ public class MenuTests {
 	[Fact]
 	public void LanguageSwitchesLabelsFontAndStoryOnlyWhereItsScenarioExists() {
 		MenuContentsCtrl menu = start();
-		TalkSystem talk = find<TalkSystem>();
+		TalkSystem talk = TestGame.Find<TalkSystem>();
 		string ja = GameDataManager.GameDatas.GetScenarioPath("ja");
 		File.Move(ja, ja + ".away");
 		menu.OnClickHomeMenuBtn();
@@ -211,7 +206,7 @@ public class MenuTests {
 	[Fact]
 	public void OrientationButtonsSwitchTheScreenCharactersAndPopups() {
 		MenuContentsCtrl menu = start();
-		TalkSystem talk = find<TalkSystem>();
+		TalkSystem talk = TestGame.Find<TalkSystem>();
 		menu.OnClickHomeMenuBtn();
 		MenuPopup mp = popup<MenuPopup>();
 		Assert.Same(CommonResourceManager.GetTexture(mp.portrait_btn_enable_key), mp.PortraitBtnTex.mainTexture);
@@ -220,7 +215,7 @@ public class MenuTests {
 		mp.OnClickSO_LandscapeBtn();
 		Runtime.Frame();
 		Assert.Null(PopupController.CurrentPopup);
-		Assert.False(saved().screen_portrait);
+		Assert.False(TestGame.Saved().screen_portrait);
 		Assert.Equal(ScreenOrientation.Landscape, Screen.orientation);
 		Assert.Equal(new Vector3(-520, -60, 0), talk.CharaImgCtrls[1].transform.parent.localPosition);
 		foreach (GameObject go in Runtime.Objects) if (go.GetComponent<RotateBgScaler>() != null) Assert.Equal(GameDataManager.LanscapeRate, go.transform.localScale.x, 3);
@@ -234,7 +229,7 @@ public class MenuTests {
 		menu.OnClickHomeMenuBtn();
 		popup<MenuPopup>().OnClickSO_PortraitBtn();
 		Runtime.Frame();
-		Assert.True(saved().screen_portrait);
+		Assert.True(TestGame.Saved().screen_portrait);
 		Assert.Equal(ScreenOrientation.Portrait, Screen.orientation);
 		Assert.Equal(new Vector3(-220, -120, 0), talk.CharaImgCtrls[1].transform.parent.localPosition);
 
@@ -259,7 +254,7 @@ public class MenuTests {
 		Assert.NotEqual(string.Empty, PlayerPrefs.GetString("share_time", string.Empty));
 		Assert.True(Runtime.RunUntil(() => TestGame.Received("api/user/update").Exists(r => r["energy"] == "520"), 10));
 		WebViewObject web = null;
-		Assert.True(Runtime.RunUntil(() => (web = find<WebViewObject>()) != null && web.Text != null, 10));
+		Assert.True(Runtime.RunUntil(() => (web = TestGame.Find<WebViewObject>()) != null && web.Text != null, 10));
 		Assert.StartsWith(CommonResourceManager.GetLabelText("sns_url") + "?application_id=" + WowSystemManager.Instance.ApplicationId + "&uid=" + SystemInfo.deviceUniqueIdentifier, web.Url);
 	}
 }

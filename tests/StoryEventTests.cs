@@ -10,7 +10,6 @@ using Xunit;
 
 /// <summary>The story's events: turning points, album release, name entry, start-of-story rewards, the debug menu.</summary>
 public class StoryEventTests {
-	static GameData saved() { return JsonMapper.ToObject<GameData>(PlayerPrefs.GetString(WowSystemManager.GAME_DATA, string.Empty)); }
 
 	static TurningPointPopup turningPoint(int goodFeeling, List<string> chosen) {
 		GameDataManager.GameDatas.good_feeling = goodFeeling;
@@ -53,7 +52,7 @@ public class StoryEventTests {
 			Prime31.GoogleIAB.Pays = false;
 		}
 		Assert.Equal(new[] { "SpecialRoute:special_end" }, chosen);
-		Assert.Equal(30, saved().good_feeling);
+		Assert.Equal(30, TestGame.Saved().good_feeling);
 	}
 
 	[Fact]
@@ -127,8 +126,8 @@ public class StoryEventTests {
 		Player.Program.Type("LastNameInput", "Sato");
 		Player.Program.Type("FirstNameInput", "Ken");
 		Player.Program.Click("NameInputPopup", "OnClickDecideBtn", null);
-		Assert.Equal("Sato", saved().user_last_name);
-		Assert.Equal("Ken", saved().user_first_name);
+		Assert.Equal("Sato", TestGame.Saved().user_last_name);
+		Assert.Equal("Ken", TestGame.Saved().user_first_name);
 		Assert.True(tapUntil(talk, () => text(talk) == "Sato Ken, welcome."));
 		Assert.True(Runtime.RunUntil(() => TestGame.Received("api/user/update").Exists(f => f.ContainsKey("last_name")), 10));
 		Dictionary<string, string> form = TestGame.Received("api/user/update").Find(f => f.ContainsKey("last_name"));
@@ -151,16 +150,16 @@ public class StoryEventTests {
 	[Fact]
 	public void StoryStartGivesEnergyForPendingSharesAndInvites() {
 		Assert.Equal("Thanks for sharing 2 time(s)!\nYour energy went up by 40!", storyStart(2, 0));
-		Assert.Equal(540, saved().tap_stamina);
+		Assert.Equal(540, TestGame.Saved().tap_stamina);
 		Assert.Single(TestGame.Received("api/share/received"));
 		Assert.Empty(TestGame.Received("api/invite/received"));
 
 		Assert.Equal("1 friend(s) accepted your invitation!\nYour energy went up by 100!", storyStart(0, 1));
-		Assert.Equal(600, saved().tap_stamina);
+		Assert.Equal(600, TestGame.Saved().tap_stamina);
 		Assert.Single(TestGame.Received("api/invite/received"));
 
 		Assert.Null(storyStart(0, 0));
-		Assert.Equal(500, saved().tap_stamina);
+		Assert.Equal(500, TestGame.Saved().tap_stamina);
 		Assert.Empty(TestGame.Received("api/share/received"));
 		Assert.Empty(TestGame.Received("api/invite/received"));
 	}
@@ -186,19 +185,19 @@ public class StoryEventTests {
 			Assert.Equal("route id : 1", popup.RouteIdLbl.text);
 			Assert.Equal("energy : 500", popup.EnergyLbl.text);
 			popup.OnClickZeroEnergyBtn();
-			Assert.Equal(0, saved().tap_stamina);
+			Assert.Equal(0, TestGame.Saved().tap_stamina);
 			popup.OnClickAddEnergyBtn();
 			popup.OnClickAddEnergyBtn();
 			Assert.Equal("energy : 600", popup.EnergyLbl.text);
 			popup.OnClickAddGoodFeelingBtn();
-			Assert.Equal(1, saved().good_feeling);
+			Assert.Equal(1, TestGame.Saved().good_feeling);
 			popup.OnClickZeroGoodFeelingBtn();
 			Assert.Equal("good feeling : 0", popup.GoodFeelingLbl.text);
 			Player.Program.Type("InputLineId", "2");
 			popup.OnClickUpdateBtn();
 			Runtime.Frame();
 			Assert.Equal("Adventure", Runtime.LoadedLevel);
-			Assert.Equal(2, saved().action_index);
+			Assert.Equal(2, TestGame.Saved().action_index);
 			Assert.True(tapUntil(talk(), () => text(talk()) == "Three."));
 
 			GUI.Press("debug popup");

@@ -64,6 +64,15 @@ public static class TestGame {
 		return list;
 	}
 
+	/// <summary>The game data saved in PlayerPrefs.</summary>
+	public static GameData Saved() { return LitJson.JsonMapper.ToObject<GameData>(PlayerPrefs.GetString(WowSystemManager.GAME_DATA, string.Empty)); }
+
+	/// <summary>The first component of that type on an active object.</summary>
+	public static T Find<T>() where T : Component {
+		foreach (GameObject go in Runtime.Objects) if (go.GetComponent<T>() != null && go.activeInHierarchy) return go.GetComponent<T>();
+		return null;
+	}
+
 	public static void SetStatic(Type type, string name, object value) {
 		type.GetField(name, BindingFlags.Static | BindingFlags.NonPublic | BindingFlags.Public).SetValue(null, value);
 	}

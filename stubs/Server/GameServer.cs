@@ -13,29 +13,6 @@ namespace StubServer {
 	/// </summary>
 	public class GameServer {
 		#region Definitions
-
-		/// <summary>
-		/// API paths (ServerRequest.API_PATHS)
-		/// </summary>
-		static readonly string[] API_PATHS = new string[] {
-			"api/startup",
-			"api/user/show",
-			"api/user/update",
-			"api/route/show",
-			"api/route/update",
-			"api/route/open",
-			"api/album/open",
-			"api/album/show",
-			"api/invite/show",
-			"api/invite/received",
-			"api/share/show",
-			"api/share/received",
-			"api/item/list",
-			"api/message/get",
-			"api/pay/android",
-			"api/pay/ios",
-		};
-
 		/// <summary>
 		/// Servers started, by url
 		/// </summary>
@@ -64,7 +41,6 @@ namespace StubServer {
 		/// </summary>
 		public List<KeyValuePair<string, Dictionary<string, string>>> Received = new List<KeyValuePair<string, Dictionary<string, string>>>();
 
-		string m_pUrl;
 		string m_pDataDir;
 		HttpListener m_pListener;
 		#endregion
@@ -81,7 +57,6 @@ namespace StubServer {
 					return server;
 				}
 				server = new GameServer();
-				server.m_pUrl = url;
 				server.m_pDataDir = Path.Combine(AppContext.BaseDirectory, "Server", "data");
 				server.m_pListener = new HttpListener();
 				server.m_pListener.Prefixes.Add(url);
@@ -91,16 +66,6 @@ namespace StubServer {
 				thread.Start();
 				s_pServers.Add(url, server);
 				return server;
-			}
-		}
-
-		/// <summary>
-		/// Stops listening
-		/// </summary>
-		public void Stop() {
-			lock (s_pServers) {
-				s_pServers.Remove(m_pUrl);
-				m_pListener.Close();
 			}
 		}
 		#endregion
@@ -129,7 +94,7 @@ namespace StubServer {
 			HttpListenerResponse response = context.Response;
 			try {
 				string path = Uri.UnescapeDataString(context.Request.Url.AbsolutePath.TrimStart('/'));
-				if (Array.IndexOf(API_PATHS, path) != -1) {
+				if (path.StartsWith("api/")) {
 					answerApi(path, context.Request, response);
 					return;
 				}
