@@ -130,7 +130,7 @@ public class WowSystemManager {
 	public static WowSystemManager Instance {
 		get {
 			if (s_pInstance == null) {
-				s_pInstance = new WowSystemManager();
+				s_pInstance = load();
 			}
 			return s_pInstance;
 		}
@@ -158,44 +158,21 @@ public class WowSystemManager {
 	/// <summary>
 	/// 設定ファイルを読み込む
 	/// </summary>
-	WowSystemManager() {
+	static WowSystemManager load() {
 		TextAsset asset = Resources.Load(SETTINGS_PATH) as TextAsset;
-		m_pSettings = JsonMapper.ToObject<WowSystemSettings>(asset.text);
-
-		ApplicationId = m_pSettings.ApplicationId;
-		PublicKey = m_pSettings.PublicKey;
-		SupportMailAddress = m_pSettings.SupportMailAddress;
-		OrientationMode = m_pSettings.OrientationMode;
-		DefaultScreenOrientation = m_pSettings.DefaultScreenOrientation;
-		FoxLtvPurchase_Android = m_pSettings.FoxLtvPurchase_Android;
-		FoxLtvScenario1End_Android = m_pSettings.FoxLtvScenario1End_Android;
-		FoxLtvPrologueEnd_Android = m_pSettings.FoxLtvPrologueEnd_Android;
-		CharaCenterPosition = m_pSettings.CharaCenterPosition;
-		CharaLeftPosition = m_pSettings.CharaLeftPosition;
-		CharaRightPosition = m_pSettings.CharaRightPosition;
-		TextWindowAnchorFit = m_pSettings.TextWindowAnchorFit;
+		WowSystemManager manager = JsonMapper.ToObject<WowSystemManager>(asset.text);
+		manager.m_pSettings = JsonMapper.ToObject<WowSystemSettings>(asset.text);
+		return manager;
 	}
 	#endregion
 }
 
 namespace WowSystemSpace {
 	/// <summary>
-	/// 設定ファイルの内容
+	/// 設定ファイルのうち WowSystemManager の公開メンバーにない値
 	/// </summary>
 	internal class WowSystemSettings {
-		public string ApplicationId = string.Empty;
-		public string PublicKey = string.Empty;
-		public string SupportMailAddress = string.Empty;
 		public string ServerUrl = string.Empty;
-		public WowSystemManager.eOrientationMode OrientationMode;
-		public WowSystemManager.eDefaultScreenOrientation DefaultScreenOrientation;
-		public int FoxLtvPurchase_Android = -1;
-		public int FoxLtvScenario1End_Android = -1;
-		public int FoxLtvPrologueEnd_Android = -1;
-		public Vector4 CharaCenterPosition;
-		public Vector4 CharaLeftPosition;
-		public Vector4 CharaRightPosition;
-		public bool TextWindowAnchorFit;
 		/// <summary>FlagType の名前ごとのデバッグフラグ</summary>
 		public Dictionary<string, bool> DebugFlags;
 	}
