@@ -57,22 +57,21 @@ public class GameManager : MonoBehaviour
 			showMessage( ( info != null && info[ "message" ] != null ) ? info[ "message" ].str : "maintenance", null );
 			return;
 		}
-		if( json != null && !GameDataManager.ForcedUpdate ) {
+		if( json != null && json[ "app" ] != null ) {
 			GameDataManager.SetStartUpJson( json );
-		} else if( json == null ) {
-			if( GameDataManager.start_up_json == null ) {
-				showMessage( CommonResourceManager.GetLabelText( "label_Connection_failure" ), null );
-				return;
-			}
-			GameDataManager.SkipVersionCheck();
-		}
-		if( GameDataManager.ForcedUpdate ) {
-			showMessage( CommonResourceManager.GetLabelText( "label_forced_update" ), () => Application.OpenURL( GameDataManager.StoreUrl ) );
+		} else if( GameDataManager.start_up_json == null ) {
+			showMessage( CommonResourceManager.GetLabelText( "label_Connection_failure" ), null );
 			return;
+		} else {
+			GameDataManager.SkipVersionCheck();
 		}
 
 		GameData data = GameDataManager.GameDatas;
 		GameDataManager.SelectLang( data.select_lang );
+		if( GameDataManager.ForcedUpdate ) {
+			showMessage( CommonResourceManager.GetLabelText( "label_forced_update" ), openStore );
+			return;
+		}
 		SoundManagerCom.Initialize();
 
 		JSONObject app = GameDataManager.start_up_json[ "app" ];
@@ -103,6 +102,14 @@ public class GameManager : MonoBehaviour
 		s_bBooted = true;
 		BootPopupCom.gameObject.SetActive( false );
 		PageController.CallPage( PageController.ePage.HomePage, new Hashtable() );
+	}
+
+	/// <summary>
+	/// ストアを開く (強制アップデート).
+	/// </summary>
+	private void openStore()
+	{
+		Application.OpenURL( GameDataManager.StoreUrl );
 	}
 
 	/// <summary>

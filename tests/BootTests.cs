@@ -39,10 +39,12 @@ public class BootTests {
 		Assert.Contains("maintenance", popup.MessageLbl.text);
 		Assert.False(popup.OKBtnObj.activeSelf);
 
+		JSONObject app = new JSONObject(System.IO.File.ReadAllText(System.IO.Path.Combine(System.AppContext.BaseDirectory, "Server", "data", "startup.json")))["app"];
 		popup = stoppedOn("forced_update");
+		Assert.Equal(app["lang"]["en"]["label_forced_update"].str, popup.MessageLbl.text);
 		Assert.True(popup.OKBtnObj.activeSelf);
 		popup.OnClickOKBtn();
-		Assert.Contains(GameDataManager.StoreUrl, Application.OpenedUrls);
+		Assert.Equal(new[] { app["google_url"].str }, Application.OpenedUrls);
 	}
 
 	[Fact]

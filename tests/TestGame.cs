@@ -27,6 +27,8 @@ public static class TestGame {
 		GameDataManager.ForcedUpdate = false;
 		GameDataManager.ForcedUpdateBundleVersion = string.Empty;
 		GameDataManager.start_up_json = null;
+		GameDataManager.StoreUrl = string.Empty;
+		SetStatic(typeof(CommonResourceManager), "s_pLabels", new Dictionary<string, string>());
 		SetStatic(typeof(GameDataManager), "s_bCheckVersion", false);
 		SetStatic(typeof(GameDataManager), "s_sVersionCheckNum", 0);
 		SetStatic(typeof(TimeManager), "s_pInstance", new TimeManager());
