@@ -95,6 +95,14 @@ namespace Prime31 {
 		static GooglePurchase findOwned(string sku) {
 			return s_pOwned.Find(p => p.productId == sku);
 		}
+
+		/// <summary>
+		/// Whether originalJson is the record of a purchase of sku that the store sold and that is not yet consumed (the server stand-in's check)
+		/// </summary>
+		internal static bool IsOwned(string originalJson, string sku) {
+			GooglePurchase purchase = findOwned(sku);
+			return purchase != null && purchase.originalJson == originalJson;
+		}
 	}
 
 	/// <summary>

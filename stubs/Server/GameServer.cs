@@ -5,6 +5,7 @@ using System.IO;
 using System.IO.Compression;
 using System.Net;
 using System.Text;
+using System.Text.Json;
 using System.Threading;
 
 namespace StubServer {
@@ -120,8 +121,9 @@ namespace StubServer {
 			using (StreamReader reader = new StreamReader(request.InputStream, Encoding.UTF8)) {
 				body = reader.ReadToEnd();
 			}
+			Dictionary<string, string> form = parseForm(body);
 			lock (Received) {
-				Received.Add(new KeyValuePair<string, Dictionary<string, string>>(path, parseForm(body)));
+				Received.Add(new KeyValuePair<string, Dictionary<string, string>>(path, form));
 			}
 
 			string timestamp = DateTimeOffset.UtcNow.ToUnixTimeSeconds().ToString();
@@ -157,6 +159,12 @@ namespace StubServer {
 				PendingInvites = 0;
 				writeJson(response, head + "}");
 				break;
+			case "api/pay/android":
+				if (!isPaid(form)) {
+					head = "{\"status\":\"error\",\"timestamp\":\"" + timestamp + "\"";
+				}
+				writeJson(response, head + "}");
+				break;
 			default:
 				writeJson(response, head + "}");
 				break;
@@ -165,6 +173,24 @@ namespace StubServer {
 		#endregion
 
 		#region Helpers
+
+		/// <summary>
+		/// Whether the form's item_id is an item of the start-up data and its signedData the billing stand-in's record of a purchase of that item's product
+		/// </summary>
+		bool isPaid(Dictionary<string, string> form) {
+			string itemId, signedData;
+			if (!form.TryGetValue("item_id", out itemId) || !form.TryGetValue("signedData", out signedData)) {
+				return false;
+			}
+			using (JsonDocument startup = JsonDocument.Parse(File.ReadAllText(Path.Combine(m_pDataDir, "startup.json")))) {
+				foreach (JsonElement item in startup.RootElement.GetProperty("app").GetProperty("item").EnumerateArray()) {
+					if (item.GetProperty("id").GetString() == itemId) {
+						return Prime31.GoogleIAB.IsOwned(signedData, item.GetProperty("product_id").GetString());
+					}
+				}
+			}
+			return false;
+		}
 
 		/// <summary>
 		/// The head's fields followed by the fields of a JSON object text
