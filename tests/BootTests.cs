@@ -20,6 +20,8 @@ public class BootTests {
 		Assert.Equal(500, saved.tap_stamina);
 		Assert.NotEqual(string.Empty, saved.start_up_json_str);
 		Assert.NotNull(AndroidPurchaseMng.Instance);
+		System.Collections.Generic.Dictionary<string, string> form = TestGame.Received("api/startup")[0];
+		Assert.Equal(new[] { SystemInfo.deviceUniqueIdentifier, WowSystemManager.Instance.ApplicationId, "en", SystemInfo.operatingSystem }, new[] { form["uid"], form["application_id"], form["language"], form["os"] });
 	}
 
 	static MessagePopup stoppedOn(string mode) {

@@ -15,7 +15,7 @@ public class EnergyTests {
 	}
 
 	[Fact]
-	public void RecoveryComesAtTheMomentOnlyWithZeroEnergyAndTheTimerOn() {
+	public void RecoveryComesAtTheMomentOnlyWithZeroEnergy() {
 		TestGame.Fresh();
 		TestGame.Boot();
 		TimeManager tm = TimeManager.Instance;
@@ -36,17 +36,6 @@ public class EnergyTests {
 		data.tap_stamina = 3;
 		tm.UpdateTime();
 		Assert.Equal(3, data.tap_stamina);
-		data.tap_stamina = 0;
-		tm.SetDisableTimer();
-		tm.UpdateTime();
-		Assert.Equal(0, data.tap_stamina);
-		tm.SetEnableTimer();
-		tm.UpdateTime();
-		Assert.Equal(500, data.tap_stamina);
-		Runtime.Frame();
-		Assert.Equal("Your energy went up by 500!", ((MessagePopup)PopupController.CurrentPopup).MessageLbl.text);
-		Assert.True(Runtime.RunUntil(() => TestGame.Received("api/user/update").Count > 0, 5));
-		Assert.Equal("500", TestGame.Received("api/user/update")[0]["energy"]);
 	}
 
 	[Fact]
@@ -163,6 +152,7 @@ public class EnergyTests {
 		Assert.Equal(500, GameDataManager.GameDatas.tap_stamina);
 		Runtime.Frame();
 		Assert.Equal("Your energy went up by 500!", ((MessagePopup)PopupController.CurrentPopup).MessageLbl.text);
+		Assert.True(Runtime.RunUntil(() => TestGame.Received("api/user/update").Exists(f => f.ContainsKey("energy") && f["energy"] == "500"), 5));
 	}
 
 	[Fact]

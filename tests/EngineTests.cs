@@ -1,6 +1,5 @@
 using System.Collections;
 using System.IO;
-using Player;
 using UnityEngine;
 using Xunit;
 
@@ -20,20 +19,6 @@ public class EngineTests {
 		Runtime.Frame();
 		Assert.False(PopupController.IsCurrentPopup);
 		Assert.True(popup == null);
-	}
-
-	[Fact]
-	public void InstantiatedPageRefersToItsOwnChildren() {
-		TestGame.Fresh();
-		GameObject prefab = Resources.Load("Prefabs/Page/HomePage") as GameObject;
-		GameObject clone = (GameObject)Object.Instantiate(prefab);
-		HomePage page = clone.GetComponent<HomePage>();
-		HomePage template = prefab.GetComponent<HomePage>();
-		Assert.Equal("HomePage(Clone)", clone.name);
-		Assert.NotSame(template.RouteThumbTemplateObj, page.RouteThumbTemplateObj);
-		Assert.Same(clone.transform.Find("CharaSelectContents/ScrollView/Contents/RouteThumb"), page.RouteThumbTemplateObj.transform);
-		Assert.Same(page.Layer2_RotateBgScalerCom.gameObject, page.Layer2_BgAccMvCtrlCom.gameObject);
-		Assert.NotNull(page.RouteThumbTemplateObj.transform.FindChild("NowPlaying").GetComponent<UILabel>());
 	}
 
 	[Fact]

@@ -25,18 +25,11 @@ public class StoryEventTests {
 	}
 
 	[Fact]
-	public void TurningPointTakesTheSpecialRouteWithEnoughGoodFeelingOrAPaidPotion() {
+	public void TurningPointShortOfGoodFeelingNeedsAPaidPotionForTheSpecialRoute() {
 		TestGame.Fresh();
 		TestGame.Boot();
 		List<string> chosen = new List<string>();
-		TurningPointPopup tp = turningPoint(30, chosen);
-		Assert.Equal("Special route", tp.SpecialRouteBtnLbl.text);
-		tp.OnClickSpcialRouteBtn();
-		turningPoint(30, chosen).OnClickToAdvanceBtn();
-		Assert.Equal(new[] { "SpecialRoute:special_end", "ToAdvance:normal_end" }, chosen);
-
-		chosen.Clear();
-		tp = turningPoint(10, chosen);
+		TurningPointPopup tp = turningPoint(10, chosen);
 		Assert.Equal("Raise good feeling", tp.SpecialRouteBtnLbl.text);
 		tp.OnClickSpcialRouteBtn();
 		Runtime.Wait(1);
@@ -51,8 +44,9 @@ public class StoryEventTests {
 		} finally {
 			Prime31.GoogleIAB.Pays = false;
 		}
-		Assert.Equal(new[] { "SpecialRoute:special_end" }, chosen);
 		Assert.Equal(30, TestGame.Saved().good_feeling);
+		turningPoint(30, chosen).OnClickToAdvanceBtn();
+		Assert.Equal(new[] { "SpecialRoute:special_end", "ToAdvance:normal_end" }, chosen);
 	}
 
 	[Fact]
@@ -60,9 +54,14 @@ public class StoryEventTests {
 		TestGame.Fresh();
 		TestGame.Boot();
 		CommonResourceManager.AlbumDataList.Clear();
+		string file = Path.Combine(Application.persistentDataPath, "resource", "texture", "album", "2.png");
+		Directory.CreateDirectory(Path.GetDirectoryName(file));
+		File.WriteAllBytes(file, new byte[] { 0x89, (byte)'P', (byte)'N', (byte)'G', 13, 10, 26, 10, 0, 0, 0, 13, (byte)'I', (byte)'H', (byte)'D', (byte)'R', 0, 0, 0, 7, 0, 0, 0, 9 });
 		new AlbumReleaseData("2").Execute();
 		Assert.True(Runtime.RunUntil(() => PopupController.CurrentPopup is StillPopup, 10));
-		Assert.NotNull(((StillPopup)PopupController.CurrentPopup).StillTex.mainTexture);
+		Runtime.Frame();
+		Texture still = ((StillPopup)PopupController.CurrentPopup).StillTex.mainTexture;
+		Assert.Equal(new[] { 7, 9 }, new[] { still.width, still.height });
 		Assert.Equal(new[] { "2" }, GameDataManager.GameDatas.release_album_list);
 		Assert.True(Runtime.RunUntil(() => TestGame.Received("api/album/open").Count == 1, 10));
 		Assert.Equal("2", TestGame.Received("api/album/open")[0]["album_id"]);

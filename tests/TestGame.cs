@@ -33,6 +33,8 @@ public static class TestGame {
 		SetStatic(typeof(GameDataManager), "s_sVersionCheckNum", 0);
 		SetStatic(typeof(TimeManager), "s_pInstance", new TimeManager());
 		GameDataManager.ReviewPopupFlag = false;
+		SetStatic(typeof(AndroidPurchaseMng), "s_pInstance", null);
+		((List<Prime31.GooglePurchase>)typeof(Prime31.GoogleIAB).GetField("s_pOwned", BindingFlags.Static | BindingFlags.NonPublic).GetValue(null)).Clear();
 		Server = GameServer.Start(WowSystemManager.CurrentServerUrl);
 		Server.Mode = string.Empty;
 		Server.PendingShares = Server.PendingInvites = 0;
