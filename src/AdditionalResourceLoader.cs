@@ -27,7 +27,9 @@ public class AdditionalResourceLoader : MonoBehaviour
 		files.Add( script );
 		JSONObject additional = GameDataManager.start_up_json[ "route" ][ "additional_resources" ][ "routes" ];
 		if( additional != null && additional[ routeId ] != null ) {
-			foreach( JSONObject file in additional[ routeId ].list ) files.Add( file.str.Split( '?' )[ 0 ] );
+			foreach( JSONObject file in additional[ routeId ].list ) {
+				files.Add( file.str.Split( '?' )[ 0 ] );
+			}
 		}
 		if( !background ) {
 			m_sFileNum = files.Count;
@@ -37,7 +39,7 @@ public class AdditionalResourceLoader : MonoBehaviour
 		obj.transform.parent = transform;
 		ResourceLoader loader = obj.AddComponent<ResourceLoader>();
 		int loaded = 0;
-		loader.BytesLoadEnd += ( seq, bytes ) => {
+		loader.BytesLoadEnd += delegate( int seq, byte[] bytes ) {
 			// 先頭がシナリオの zip.
 			if( loaded++ == 0 && bytes != null ) {
 				string path = Application.persistentDataPath + "/" + script;

@@ -36,7 +36,7 @@ public class CommonResourceManager
 			s_pLabels[ lang.keys[ i ] ] = text;
 			if( text != null && text.StartsWith( TEXTURE_HEAD ) ) textures.Add( text );
 		}
-		LoadTextures( textures, () => {
+		LoadTextures( textures, delegate {
 			if( ChangeLanguage != null ) ChangeLanguage();
 		} );
 	}
@@ -55,7 +55,7 @@ public class CommonResourceManager
 			string key = textureKey( path );
 			GameObject go = new GameObject( "texture loader" );
 			ResourceLoader loader = go.AddComponent<ResourceLoader>();
-			loader.TextureLoadEnd += ( seq, tex ) => {
+			loader.TextureLoadEnd += delegate( int seq, Texture2D tex ) {
 				if( tex != null ) s_pTextures[ key ] = tex;
 				if( --rest == 0 ) loadEnd();
 			};
@@ -70,8 +70,10 @@ public class CommonResourceManager
 	{
 		JSONObject albums = GameDataManager.start_up_json[ "app" ][ "album" ];
 		List<string> paths = new List<string>();
-		for( int i = 0; i < albums.list.Count; i++ ) paths.Add( albums.list[ i ][ "resource" ].str );
-		LoadTextures( paths, () => {
+		for( int i = 0; i < albums.list.Count; i++ ) {
+			paths.Add( albums.list[ i ][ "resource" ].str );
+		}
+		LoadTextures( paths, delegate {
 			for( int i = 0; i < albums.list.Count; i++ ) {
 				AlbumImageData data = new AlbumImageData();
 				data.id = albums.keys[ i ];

@@ -76,9 +76,15 @@ public class GameManager : MonoBehaviour
 
 		JSONObject app = GameDataManager.start_up_json[ "app" ];
 		List<string> textures = new List<string>();
-		foreach( JSONObject tex in app[ "home_resource" ][ "texture" ].list ) textures.Add( tex.str );
-		foreach( JSONObject tex in app[ "common_resource" ][ "texture" ].list ) textures.Add( tex.str );
-		CommonResourceManager.Instance.LoadTextures( textures, () => m_bTextureLoaded = true );
+		foreach( JSONObject tex in app[ "home_resource" ][ "texture" ].list ) {
+			textures.Add( tex.str );
+		}
+		foreach( JSONObject tex in app[ "common_resource" ][ "texture" ].list ) {
+			textures.Add( tex.str );
+		}
+		CommonResourceManager.Instance.LoadTextures( textures, delegate {
+			m_bTextureLoaded = true;
+		} );
 
 		if( AndroidPurchaseMng.Instance == null ) {
 			GameObject purchase = new GameObject( "AndroidPurchaseMng" );

@@ -34,12 +34,12 @@ public class TimeManager
 	/// <summary>
 	/// 現在のサーバー時刻（unix秒）.
 	/// </summary>
-	private long m_lNow { get { return DateTimeOffset.UtcNow.ToUnixTimeSeconds() + m_lOffset; } }
+	private long Now { get { return DateTimeOffset.UtcNow.ToUnixTimeSeconds() + m_lOffset; } }
 
 	/// <summary>
 	/// 保存された回復時刻（unix秒、未設定なら0）.
 	/// </summary>
-	private long m_lRecoveryTime {
+	private long SavedRecoveryTime {
 		get {
 			long t;
 			return long.TryParse(PlayerPrefs.GetString(RECOVERY_TIME_KEY, string.Empty), out t) ? t : 0;
@@ -80,7 +80,7 @@ public class TimeManager
 	/// </summary>
 	public void ResetRecoveryTime()
 	{
-		PlayerPrefs.SetString(RECOVERY_TIME_KEY, (m_lNow + RecoveryTime).ToString());
+		PlayerPrefs.SetString(RECOVERY_TIME_KEY, (Now + RecoveryTime).ToString());
 	}
 
 	/// <summary>
@@ -88,7 +88,7 @@ public class TimeManager
 	/// </summary>
 	public int GetAtRecoveryTime()
 	{
-		return (int)Math.Max(0, m_lRecoveryTime - m_lNow);
+		return (int)Math.Max(0, SavedRecoveryTime - Now);
 	}
 
 	/// <summary>
@@ -96,7 +96,7 @@ public class TimeManager
 	/// </summary>
 	public bool CheckTimeRecovery()
 	{
-		return m_lRecoveryTime <= m_lNow;
+		return SavedRecoveryTime <= Now;
 	}
 
 	/// <summary>
@@ -104,7 +104,7 @@ public class TimeManager
 	/// </summary>
 	public string GetRecoveryTimeStr()
 	{
-		return toTimeStr(m_lRecoveryTime);
+		return toTimeStr(SavedRecoveryTime);
 	}
 
 	/// <summary>
@@ -112,7 +112,7 @@ public class TimeManager
 	/// </summary>
 	public string GetNowTimeStr()
 	{
-		return toTimeStr(m_lNow);
+		return toTimeStr(Now);
 	}
 
 	/// <summary>
@@ -120,7 +120,7 @@ public class TimeManager
 	/// </summary>
 	public void SetShare()
 	{
-		PlayerPrefs.SetString(SHARE_TIME_KEY, m_lNow.ToString());
+		PlayerPrefs.SetString(SHARE_TIME_KEY, Now.ToString());
 	}
 
 	/// <summary>

@@ -119,7 +119,7 @@ public class WowSystemManager {
 	/// <summary>
 	/// デバッグフラグが変わった時
 	/// </summary>
-	public event System.Action ChangeMode;
+	public System.Action ChangeMode;
 	#endregion
 
 	#region 取得

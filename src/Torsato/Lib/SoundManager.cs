@@ -110,9 +110,26 @@ namespace Torsato.Lib
 			if( data.time > 0 ) StartCoroutine( stopAfter( source, data.time ) );
 		}
 
-		public void PauseSe( AudioData data ) { foreach( AudioSource s in seSources( data ) ) { m_pLoading.Remove( s ); s.Pause(); } }
-		public void RestartSe( AudioData data ) { foreach( AudioSource s in seSources( data ) ) s.UnPause(); }
-		public void StopSe( AudioData data ) { foreach( AudioSource s in seSources( data ) ) { m_pLoading.Remove( s ); s.Stop(); } }
+		public void PauseSe( AudioData data )
+		{
+			foreach( AudioSource s in seSources( data ) ) {
+				m_pLoading.Remove( s );
+				s.Pause();
+			}
+		}
+		public void RestartSe( AudioData data )
+		{
+			foreach( AudioSource s in seSources( data ) ) {
+				s.UnPause();
+			}
+		}
+		public void StopSe( AudioData data )
+		{
+			foreach( AudioSource s in seSources( data ) ) {
+				m_pLoading.Remove( s );
+				s.Stop();
+			}
+		}
 
 		/// <summary>
 		/// データの名前のSE、名前がなければ全てのSE.
@@ -155,9 +172,20 @@ namespace Torsato.Lib
 			m_pBgmSource.Play();
 		}
 
-		public void PauseBgm() { m_pLoading.Remove( m_pBgmSource ); m_pBgmSource.Pause(); }
-		public void RestartBgm() { m_pBgmSource.UnPause(); }
-		public void StopBgm() { m_pLoading.Remove( m_pBgmSource ); m_pBgmSource.Stop(); }
+		public void PauseBgm()
+		{
+			m_pLoading.Remove( m_pBgmSource );
+			m_pBgmSource.Pause();
+		}
+		public void RestartBgm()
+		{
+			m_pBgmSource.UnPause();
+		}
+		public void StopBgm()
+		{
+			m_pLoading.Remove( m_pBgmSource );
+			m_pBgmSource.Stop();
+		}
 		#endregion
 
 		/// <summary>
@@ -177,7 +205,7 @@ namespace Torsato.Lib
 			GameObject go = new GameObject( "audio loader" );
 			ResourceLoader loader = go.AddComponent<ResourceLoader>();
 			m_pLoading[ source ] = loader;
-			loader.AudioLoadEnd += ( seq, clip ) => {
+			loader.AudioLoadEnd += delegate( int seq, AudioClip clip ) {
 				ResourceLoader pending;
 				if( clip == null || source == null || !m_pLoading.TryGetValue( source, out pending ) || pending != loader ) return;
 				m_pLoading.Remove( source );
@@ -188,17 +216,27 @@ namespace Torsato.Lib
 		}
 
 		#region 音量
-		public void SetBgmVolume( float volume ) { m_pBgmSource.volume = volume; }
+		public void SetBgmVolume( float volume )
+		{
+			m_pBgmSource.volume = volume;
+		}
 		public void SetSeVolume( float volume )
 		{
 			m_pSeSource.volume = volume;
-			foreach( AudioSource s in m_pFileSeSources.Values ) s.volume = volume;
+			foreach( AudioSource s in m_pFileSeSources.Values ) {
+				s.volume = volume;
+			}
 		}
-		public void SetVoiceVolume( float volume ) { m_pVoiceSource.volume = volume; }
+		public void SetVoiceVolume( float volume )
+		{
+			m_pVoiceSource.volume = volume;
+		}
 
 		private void applyMute()
 		{
-			foreach( AudioSource s in gameObject.GetComponentsInChildren<AudioSource>( true ) ) s.mute = s_bMute;
+			foreach( AudioSource s in gameObject.GetComponentsInChildren<AudioSource>( true ) ) {
+				s.mute = s_bMute;
+			}
 		}
 		#endregion
 
