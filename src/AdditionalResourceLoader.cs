@@ -39,17 +39,20 @@ public class AdditionalResourceLoader : MonoBehaviour
 		obj.transform.parent = transform;
 		ResourceLoader loader = obj.AddComponent<ResourceLoader>();
 		int loaded = 0;
+		bool extracted = false;
 		loader.BytesLoadEnd += delegate( int seq, byte[] bytes ) {
 			// 先頭がシナリオの zip.
 			if( loaded++ == 0 && bytes != null ) {
 				string path = Application.persistentDataPath + "/" + script;
 				System.IO.Compression.ZipFile.ExtractToDirectory( new System.IO.MemoryStream( bytes ), path.Replace( ".zip", string.Empty ), true );
 				System.IO.File.Delete( path );
+				extracted = true;
 			}
 			if( !background ) m_sLoadedNum = loaded;
 			if( loaded < files.Count ) return;
 			Destroy( obj );
-			GameDataManager.GameDatas.route_version_up_list.Remove( routeId );
+			// 展開できなかったルートは次回もう一度読み込む.
+			if( extracted ) GameDataManager.GameDatas.route_version_up_list.Remove( routeId );
 			GameDataManager.SaveData();
 			if( !background && LoadEnd != null ) LoadEnd();
 		};

@@ -62,7 +62,7 @@ public class GameData {
 		route_id = "1";
 		action_index = 0;
 		scenario_index = 1;
-		prev_bg_file_name = prev_bgm_file_name;
+		prev_bg_file_name = prev_bgm_file_name = string.Empty;
 		prev_chara_file_names = new string[3];
 		start_up_json_str = string.Empty;
 

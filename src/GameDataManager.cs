@@ -199,19 +199,19 @@ public class GameDataManager {
 				bSaveFlag = true;
 				s_sVersionCheckNum = 5;
 				GameObject parentAlbum = new GameObject("VersionCheck_album");
-				MonoBehaviour mbAlbum = parentAlbum.AddComponent<MonoBehaviour>();
+				MonoBehaviour mbAlbum = parentAlbum.AddComponent<VersionCheckBehaviour>();
 				mbAlbum.StartCoroutine(resource_version_check_and_delete_file(start_up_json["app"]["album"], json["app"]["album"], "resource", parentAlbum, string.Empty));
 				GameObject parentItem = new GameObject("VersionCheck_item");
-				MonoBehaviour mbItem = parentItem.AddComponent<MonoBehaviour>();
+				MonoBehaviour mbItem = parentItem.AddComponent<VersionCheckBehaviour>();
 				mbItem.StartCoroutine(resource_version_check_and_delete_file(start_up_json["app"]["item"], json["app"]["item"], "thumb", parentItem, string.Empty));
 				GameObject parentLang = new GameObject("VersionCheck_item");
-				MonoBehaviour mbLang = parentLang.AddComponent<MonoBehaviour>();
+				MonoBehaviour mbLang = parentLang.AddComponent<VersionCheckBehaviour>();
 				mbLang.StartCoroutine(resource_version_check_and_delete_file(start_up_json["app"]["lang"], json["app"]["lang"], "img_home_app_name", parentLang, string.Empty));
 				GameObject parentHome = new GameObject("VersionCheck_home");
-				MonoBehaviour mbHome = parentHome.AddComponent<MonoBehaviour>();
+				MonoBehaviour mbHome = parentHome.AddComponent<VersionCheckBehaviour>();
 				mbHome.StartCoroutine(resource_version_check_and_delete_file(start_up_json["app"]["home_resource"]["texture"], json["app"]["home_resource"]["texture"], string.Empty, parentHome, string.Empty));
 				GameObject parentCommon = new GameObject("VersionCheck_common");
-				MonoBehaviour mbCommon = parentCommon.AddComponent<MonoBehaviour>();
+				MonoBehaviour mbCommon = parentCommon.AddComponent<VersionCheckBehaviour>();
 				mbCommon.StartCoroutine(resource_version_check_and_delete_file(start_up_json["app"]["common_resource"]["texture"], json["app"]["common_resource"]["texture"], string.Empty, parentCommon, string.Empty));
 			}
 			num = (int)route["route_build_version"].n;
@@ -220,13 +220,13 @@ public class GameDataManager {
 				bSaveFlag = true;
                 s_sVersionCheckNum++;
 				GameObject parent = new GameObject("VersionCheck_route");
-				MonoBehaviour mb = parent.AddComponent<MonoBehaviour>();
+				MonoBehaviour mb = parent.AddComponent<VersionCheckBehaviour>();
 				mb.StartCoroutine(route_version_check_and_delete_dir(start_up_json["route"]["routes"], json["route"]["routes"], parent));
 				if (start_up_json["route"]["additional_resources"]["routes"] != null) {
 					foreach (string key in start_up_json["route"]["additional_resources"]["routes"].keys) {
 						s_sVersionCheckNum++;
 						GameObject parentR = new GameObject("VersionCheck_additional_" + key);
-						MonoBehaviour mbR = parentR.AddComponent<MonoBehaviour>();
+						MonoBehaviour mbR = parentR.AddComponent<VersionCheckBehaviour>();
 						mbR.StartCoroutine(resource_version_check_and_delete_file(start_up_json["route"]["additional_resources"]["routes"][key], json["route"]["additional_resources"]["routes"][key], string.Empty, parentR, key));
 					}
 				}
@@ -235,7 +235,7 @@ public class GameDataManager {
 						foreach (string key in start_up_json["route"]["emote"].keys) {
 							s_sVersionCheckNum++;
 							GameObject parentEmote = new GameObject("VersionCheck_emote_" + key);
-							MonoBehaviour mbEmote = parentEmote.AddComponent<MonoBehaviour>();
+							MonoBehaviour mbEmote = parentEmote.AddComponent<VersionCheckBehaviour>();
 							mbEmote.StartCoroutine(resource_version_check_and_delete_file(start_up_json["route"]["emote"][key], json["route"]["emote"][key], string.Empty, parentEmote, key));
 						}
 					}
@@ -439,6 +439,7 @@ public class GameDataManager {
 	public static void ChangeRoute(string route_id, bool server_request = false) {
 		GameData gameData = s_pInstance.m_pGameData;
 		if (gameData.route_id == route_id) {
+			s_pSelectRouteData = s_pRouteList[route_id];
 			return;
 		}
 
@@ -745,4 +746,10 @@ public class GameDataManager {
 
 	static bool s_bCheckVersion = false;
 	static int s_sVersionCheckNum;
+}
+
+/// <summary>
+/// バージョンチェックのコルーチンを動かすコンポーネント.
+/// </summary>
+public class VersionCheckBehaviour : MonoBehaviour {
 }

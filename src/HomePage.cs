@@ -125,7 +125,12 @@ public class HomePage : TorsatoBasePage
 		{
 			UILabel nameLbl = data.Value.NameLbl;
 			
-			nameLbl.text = GameDataManager.RouteList[ data.Key ][ "name" ][ m_pGameData.select_lang ].str;
+			JSONObject routeName = GameDataManager.RouteList[ data.Key ][ "name" ][ m_pGameData.select_lang ];
+			if( routeName != null && routeName.str != string.Empty ){
+				nameLbl.text = routeName.str;
+			}else{
+				nameLbl.text = "Comming Soon";
+			}
 
 			data.Value.NowPlayingLbl.trueTypeFont = nameLbl.trueTypeFont = GameDataManager.GameFont;
 		}

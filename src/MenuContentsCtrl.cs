@@ -141,7 +141,7 @@ public class MenuContentsCtrl : MonoBehaviour
 		
 		private void Update()
 		{
-				if(Input.GetKeyDown(KeyCode.G))
+				if(WowSystemManager.GetDebugFlag(WowSystemManager.FlagType.ADVENTURE) && Input.GetKeyDown(KeyCode.G))
 				{
 						this.m_pGameData.good_feeling += 1;
 				}

@@ -27,6 +27,7 @@ public class NextStoryEffectCtrl : MonoBehaviour
 	private AnimatorStateInfo m_pAnimInfo;
 
 	private int m_sLoadCnt;
+	private int m_sFirstSeqIndex;
 	
 	public bool IsPlayAnimation{get{return this.m_bAnimPlay;}}
 	
@@ -42,6 +43,7 @@ public class NextStoryEffectCtrl : MonoBehaviour
 		NextTextTex.fillAmount = 0;
 
 		this.m_sLoadCnt = 0;
+		this.m_sFirstSeqIndex = ResourceLoader.SequenceIndex + 1;
 
 		string str = string.Empty;
 
@@ -93,7 +95,7 @@ public class NextStoryEffectCtrl : MonoBehaviour
 	{
 		if(tex != null)
 		{
-			switch (this.m_sLoadCnt)
+			switch (seqIndex - this.m_sFirstSeqIndex)
 			{
 			case 0:
 				this.CharaTex1.mainTexture = tex;

@@ -102,9 +102,7 @@ public class ResourceLoader : MonoBehaviour {
                 case eResourceType.texture:
                     using(WWW www = new WWW("file://" + pPath)) {
                         yield return www;
-                        if(www.error == null) {
-                            if(TextureLoadEnd != null) { TextureLoadEnd( seqIndex, www.texture); }
-                        }
+                        if(TextureLoadEnd != null) { TextureLoadEnd( seqIndex, (www.error == null) ? www.texture : null); }
                     }
                     break;
 

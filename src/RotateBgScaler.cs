@@ -6,8 +6,8 @@ public class RotateBgScaler : MonoBehaviour {
 
     UITexture m_pTex = null;
 
-    Vector2 m_vCurScale = Vector2.zero;
-    Vector2 m_vLandscapeScale = Vector2.zero;
+    Vector3 m_vCurScale = Vector3.zero;
+    Vector3 m_vLandscapeScale = Vector3.zero;
 
 	void Awake()
 	{

@@ -207,7 +207,7 @@ public class ShopPopup : TorsatoBasePopup {
 
 				// banner requestをrefreshする.
 				if(TapjoyUnity.Tapjoy.IsConnected == true) {
-					this.m_pOfferWallPlacement = TapjoyUnity.TJPlacement.CreatePlacement ("PushMenu");
+					this.m_pOfferWallPlacement = TapjoyUnity.TJPlacement.CreatePlacement ("free_energy_banner");
 					this.m_pOfferWallPlacement.RequestContent ();
 				}
 			}

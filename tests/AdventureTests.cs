@@ -95,7 +95,7 @@ public class AdventureTests {
 	public void SoundTagsPlayPauseRestartAndStop() {
 		play("2", "<bgm:audio/bgm_cafe.wav><text:One.><bgm_pause><text:Two.><bgm_restart><se:audio/se_bell.wav,loop:1,time:3><text:Three.>" +
 			"<se_pause><text:Four.><se_restart><se_stop:audio/se_bell.wav><voice_start:audio/voice_mika_01.wav><text:Five.>" +
-			"<bgm_stop><se:audio/se_door.wav><se_stop><text:Six.><se:audio/se_bell.wav,loop:1,time:3><text:Seven.>");
+			"<bgm_stop><se:audio/se_door.wav><se_stop><text:Six.><se:audio/se_bell.wav,loop:1,time:3><text:Seven.><se:audio/se_bell.wav,loop:1,time:3><text:Eight.>");
 		AudioSource[] s = null;
 		System.Func<int, string, bool> plays = (i, file) => s[i].isPlaying && s[i].clip.name.EndsWith(file);
 		tapUntil("One.");
@@ -127,15 +127,22 @@ public class AdventureTests {
 		Torsato.Lib.SoundManager.Mute = true;
 		Assert.True(s.All(a => a.mute));
 		Torsato.Lib.SoundManager.Mute = false;
-		Runtime.Wait(3);
+		Runtime.Wait(2);
+		tapUntil("Eight.");
+		Runtime.Wait(1.5f);
+		Assert.True(s[3].isPlaying);
+		Runtime.Wait(2);
 		Assert.False(s[3].isPlaying);
 	}
 
 	[Fact]
 	public void CharactersEmotesAndEffectsReachTheirTargets() {
-		play("2", "<chara_in:texture/chara/mika_normal.png,anim:slidein_right,target:right><text:One.><chara_out,anim:slideout_right,target:right><text:Two.>" +
+		play("2", "<chara_in:texture/chara/ren_normal,target:left><chara_in:texture/chara/mika_normal.png,anim:slidein_right,target:right><text:One.><chara_out,anim:slideout_right,target:right><text:Two.>" +
 			"<emote_chara_in,file:mika,body:body_a,state:smile,anim:pop,target:center><effect:camera_h_shake><text:Three.><chara_out><text:Four.>");
 		Texture placeholder = s_pTalk.CharaImgCtrls[2].ImgTex.mainTexture;
+		string emoteDir = Path.Combine(Application.persistentDataPath, "resource", "emote");
+		Directory.CreateDirectory(emoteDir);
+		File.WriteAllText(Path.Combine(emoteDir, "mika_timeline.bytes"), "saved timeline");
 		Assert.True(Runtime.RunUntil(() => s_pTalk.CharaAnimatorComs[2].Triggers.Contains("slidein_right"), 10));
 		Assert.NotEqual(placeholder, s_pTalk.CharaImgCtrls[2].ImgTex.mainTexture);
 		Assert.Empty(s_pTalk.CharaAnimatorComs[0].Triggers.Concat(s_pTalk.CharaAnimatorComs[1].Triggers));
@@ -148,6 +155,8 @@ public class AdventureTests {
 		EmotePlayer emote = s_pTalk.CharaImgCtrls[0].EmotePlayerCom;
 		Assert.True(Runtime.RunUntil(() => emote.Data != null, 10));
 		Assert.Equal(3, emote.Data.Length);
+		Assert.Equal(File.ReadAllBytes(Path.Combine(System.AppContext.BaseDirectory, "Server", "data", "www", "resource", "emote", "mika_head.bytes")), emote.Data[0]);
+		Assert.Equal("saved timeline", System.Text.Encoding.UTF8.GetString(emote.Data[2]));
 		Assert.Equal("smile", emote.mainTimelineLabel);
 		Assert.True(emote.gameObject.activeSelf);
 		Assert.Contains("pop", s_pTalk.CharaAnimatorComs[0].Triggers);
@@ -187,13 +196,14 @@ public class AdventureTests {
 		((MessagePopup)PopupController.CurrentPopup).OnClickCloseBtn();
 		Assert.True(Runtime.RunUntil(() => TestGame.Page<HomePage>() != null, 10));
 
-		write(new[] { "<text:One.><go_scenario:2><text:Never.>", "<text:Two.>" });
+		write(new[] { "<text:One.><text:Pad.><go_scenario:2,label:x><text:Never.>", "<text:Skipped.><label:x><text:Two.>" });
 		GameDataManager.GameDatas.action_index = 0;
 		Application.LoadLevel("Adventure");
 		Runtime.Frame();
 		s_pTalk = GameObject.Find("TalkSystem").GetComponent<TalkSystem>();
 		tapUntil("Two.");
 		Assert.DoesNotContain("Never.", s_pSeen);
+		Assert.DoesNotContain("Skipped.", s_pSeen);
 		Assert.Equal(2, GameDataManager.GameDatas.scenario_index);
 		tapUntil(() => Runtime.LoadedLevel == "Home");
 		Assert.Equal(1, TestGame.Saved().scenario_index);

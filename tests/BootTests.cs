@@ -20,6 +20,7 @@ public class BootTests {
 		Assert.Equal(500, saved.tap_stamina);
 		Assert.NotEqual(string.Empty, saved.start_up_json_str);
 		Assert.NotNull(AndroidPurchaseMng.Instance);
+		Assert.Equal(GameDataManager.RouteList["1"]["scenario"].list.Count, GameDataManager.SelectedRouteScenarioCount);
 		System.Collections.Generic.Dictionary<string, string> form = TestGame.Received("api/startup")[0];
 		Assert.Equal(new[] { SystemInfo.deviceUniqueIdentifier, WowSystemManager.Instance.ApplicationId, "en", SystemInfo.operatingSystem }, new[] { form["uid"], form["application_id"], form["language"], form["os"] });
 	}
@@ -47,6 +48,24 @@ public class BootTests {
 		Assert.True(popup.OKBtnObj.activeSelf);
 		popup.OnClickOKBtn();
 		Assert.Equal(new[] { app["google_url"].str }, Application.OpenedUrls);
+	}
+
+	[Fact]
+	public void ANewerRouteVersionOnTheNextStartDeletesTheOldRoute() {
+		string dir = TestGame.Fresh();
+		TestGame.Boot();
+		string route = System.IO.Path.Combine(dir, "route", "1");
+		System.IO.Directory.CreateDirectory(route);
+		GameDataManager.start_up_json["route"]["routes"].list[0]["version"].str = "0";
+		GameDataManager.GameDatas.start_up_json_str = GameDataManager.start_up_json.ToString();
+		GameDataManager.SaveData();
+
+		TestGame.Fresh();
+		System.IO.Directory.Delete(Application.persistentDataPath, true);
+		Application.persistentDataPath = dir;
+		TestGame.Boot();
+		Assert.False(System.IO.Directory.Exists(route));
+		Assert.Equal(new[] { "1" }, GameDataManager.GameDatas.route_version_up_list);
 	}
 
 	[Fact]

@@ -49,6 +49,14 @@ public class HomeTests {
 		Assert.Equal(served("1"), File.ReadAllText(scenario("1")));
 		Assert.Empty(GameDataManager.GameDatas.route_version_up_list);
 		Assert.Empty(TestGame.Saved().route_version_up_list);
+
+		Application.LoadLevel("Home");
+		page = TestGame.Boot();
+		GameDataManager.GameDatas.route_version_up_list.Add("1");
+		GameDataManager.RouteList["1"]["script"].str = "route/missing.zip";
+		page.OnClickStartBtn();
+		reachAdventure();
+		Assert.Equal(new[] { "1" }, TestGame.Saved().route_version_up_list);
 	}
 
 	[Fact]
@@ -62,6 +70,8 @@ public class HomeTests {
 		Runtime.Frame();
 		HomePage page = TestGame.Boot();
 		GameDataManager.GameDatas.action_index = 6;
+		GameDataManager.SelectLang("en");
+		Runtime.Wait(1);
 		page.OnClickChoseRouteBtn();
 		page.OnClickRouteThumb(page.ScrollContentsParentTra.Find("RouteThumb1").gameObject);
 		page.OnClickRouteThumb(page.ScrollContentsParentTra.Find("RouteThumb3").gameObject);

@@ -31,6 +31,7 @@ public static class TestGame {
 		SetStatic(typeof(CommonResourceManager), "s_pLabels", new Dictionary<string, string>());
 		SetStatic(typeof(GameDataManager), "s_bCheckVersion", false);
 		SetStatic(typeof(GameDataManager), "s_sVersionCheckNum", 0);
+		SetStatic(typeof(GameDataManager), "s_pSelectRouteData", null);
 		SetStatic(typeof(TimeManager), "s_pInstance", new TimeManager());
 		GameDataManager.ReviewPopupFlag = false;
 		SetStatic(typeof(AndroidPurchaseMng), "s_pInstance", null);

@@ -69,6 +69,10 @@ namespace UnityEngine {
 
 		public T AddComponent<T>() where T : Component { return (T)AddComponent(typeof(T)); }
 		public Component AddComponent(Type type) {
+			if (type == typeof(MonoBehaviour)) {
+				Debug.LogError("AddComponent: MonoBehaviour itself is no script and cannot be added");
+				return null;
+			}
 			Component c = (Component)Activator.CreateInstance(type, true);
 			c.m_pGameObject = this;
 			m_pComponents.Add(c);

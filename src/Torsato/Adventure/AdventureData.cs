@@ -786,7 +786,7 @@ namespace Torsato.Adventure
 				m_pCharaImgCtrl = chara_img_ctrls[index];
 				m_pCharaAnimator = animators[index];
 
-				string[] anim_names = null;
+				string[] anim_names = new string[0];
 
 				anim_name = anim_name.Replace("/chara/", "/animation/");
 				anim_name = anim_name.Replace("texture/", string.Empty);

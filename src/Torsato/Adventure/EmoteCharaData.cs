@@ -57,7 +57,7 @@ namespace Torsato.Adventure
 				private CharaImgCtrl m_pCharaImgCtrl;
 				private int m_sLoadCnt;
 				private Animator m_pCharaAnimator;
-				private List<byte[]> m_pDataList;
+				private SortedList<int, byte[]> m_pDataList;
 				
 				public EmoteCharaData(string anim_name, AnimType anim_type, TargetChara target_chara, string body_name, string state)
 				{
@@ -70,7 +70,7 @@ namespace Torsato.Adventure
 					this.anim_type = anim_type;
 					this.target_chara = target_chara;
 
-					this.m_pDataList = new List<byte[]>();
+					this.m_pDataList = new SortedList<int, byte[]>();
 				}
 				
 				public void Execute(CharaImgCtrl[] chara_img_ctrls, Animator[] animators)
@@ -113,11 +113,11 @@ namespace Torsato.Adventure
 				
 				private void OnDataLoadEnd(int seqIndex, byte[] data)
 				{
-						this.m_pDataList.Add(data);
+						this.m_pDataList.Add(seqIndex, data);
 
 						if(this.m_pDataList.Count >= 3)
 						{
-								this.m_pCharaImgCtrl.SetEmotePlayer(m_pDataList.ToArray(), this.state);
+								this.m_pCharaImgCtrl.SetEmotePlayer(new List<byte[]>(m_pDataList.Values).ToArray(), this.state);
 								int ind = (int)this.anim_type;
 								if(0 < ind && ind < 19)
 								{

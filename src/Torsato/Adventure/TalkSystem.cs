@@ -929,6 +929,7 @@ namespace Torsato.Adventure{
 											{
 												m_pCurAdventureData = newAdventureData;
 												m_pCurAdventureData.ScriptConvert_NewFormat();
+												m_sCurAction = 0;
 												
 												if (goScenarioData.label_name == string.Empty)
 												{
@@ -947,7 +948,6 @@ namespace Torsato.Adventure{
 													FoxPlugin.sendLtv(WowSystemManager.Instance.FoxLtvScenario1End_Android);
 												}
 												
-												m_sCurAction = 0;
 												m_eSeq = Squence.INIT;
 												m_bInit = false;
 											}

@@ -143,10 +143,15 @@ namespace Torsato.Lib
 			return list;
 		}
 
+		/// <summary>
+		/// 読み込んで鳴り始めてから time 秒後に止める (その間に鳴らし直していなければ).
+		/// </summary>
 		private System.Collections.IEnumerator stopAfter( AudioSource source, float time )
 		{
+			while( m_pLoading.ContainsKey( source ) ) yield return null;
+			AudioClip clip = source.clip;
 			yield return new WaitForSeconds( time );
-			source.Stop();
+			if( source.clip == clip ) source.Stop();
 		}
 		#endregion
 
