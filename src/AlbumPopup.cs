@@ -204,7 +204,7 @@ public class AlbumPopup : TorsatoBasePopup
 			rLoader.TextureLoadEnd += OnLoadEndAlbumImage;
 			
 			rLoader.DownLoad( ResourceLoader.eResourceType.texture,
-							 ( string ) GameDataManager.start_up_json[ "app" ][ "album" ][ album_id ][ "resource" ].str );
+							 GameDataManager.start_up_json[ "app" ][ "album" ][ album_id ][ "resource" ].str );
 		}else{
 			OnLoadEndAlbumImage( 0, still_image );
 		}

@@ -83,7 +83,7 @@ public class BootPopup : MonoBehaviour {
 		//インジゲーターの場合
 		switch( m_eGuideType )
 		{
-		case BootPopup.GuideType.Loading:
+		case GuideType.Loading:
 			if( ProgressBarTex.fillAmount >= 1.0f )
 			{
 				//アルファ値0になったらミニゲーム終了

@@ -142,7 +142,7 @@ public class DebugPopup : TorsatoBasePopup {
     public void OnClickDeleteUserData()
     {
         m_pSoundMng.PlaySe(SoundManager.eSe.Decide);
-        PlayerPrefs.SetString("game_data", string.Empty);
+        PlayerPrefs.SetString(WowSystemManager.GAME_DATA, string.Empty);
         Application.Quit();
     }
 

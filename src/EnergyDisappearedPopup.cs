@@ -130,8 +130,7 @@ public class EnergyDisappearedPopup : TorsatoBasePopup {
 	public void OnClickGoShopBtn()
 	{
 		m_pSoundMng.PlaySe( SoundManager.eSe.Decide );
-        Hashtable args = null;
-        PopupController.CallPopup(GameDataManager.GameDatas.screen_portrait ? PopupController.ePopup.ShopPopup_Portrait : PopupController.ePopup.ShopPopup_Landscape, args, null);
+        PopupController.CallPopup(GameDataManager.GameDatas.screen_portrait ? PopupController.ePopup.ShopPopup_Portrait : PopupController.ePopup.ShopPopup_Landscape, null, null);
         Close();
 	}
 	#endregion

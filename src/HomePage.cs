@@ -344,12 +344,10 @@ public class HomePage : TorsatoBasePage
 		base.Update();
 
 		if( !m_bShowAnim ){
-			float alpha;
-			
-			CharaSelectBtnTex.alpha = StartBtnTex.alpha = alpha = CharaSelectBtnTex.alpha + ShowSpeed * Time.deltaTime;
+			CharaSelectBtnTex.alpha = StartBtnTex.alpha = CharaSelectBtnTex.alpha + ShowSpeed * Time.deltaTime;
 			
 			if( StartBtnTex.alpha >= 1.0f ){
-				CharaSelectBtnTex.alpha = StartBtnTex.alpha = alpha = 1.0f;
+				CharaSelectBtnTex.alpha = StartBtnTex.alpha = 1.0f;
 				
 				m_bShowAnim = true;
 			}
@@ -492,13 +490,13 @@ public class HomePage : TorsatoBasePage
 	}
 	
 	public void OnClickRouteThumb( GameObject obj ){
-		string index = obj.name;
+		string objName = obj.name;
 		
-		if( index.IndexOf( "RouteThumb" ) == -1 ){
+		if( objName.IndexOf( "RouteThumb" ) == -1 ){
 			return;
 		}
 		
-		m_pSelectedRouteIndex = index.Remove( 0, 10 );
+		m_pSelectedRouteIndex = objName.Remove( 0, 10 );
 		
 		m_pSoundMng.PlaySe( SoundManager.eSe.Decide );
 		

@@ -105,9 +105,9 @@ public class LanguagePopup : TorsatoBasePopup {
     {
         string objName = btnObj.name;
         if (objName.IndexOf("LangBtn") == -1) return;
-        string locale = objName.Remove(0, 7);
+        string localeIndex = objName.Remove(0, 7);
         m_pSoundMng.PlaySe(Torsato.Lib.SoundManager.eSe.Decide);
-        string localeName = GameDataManager.start_up_json["app"]["lang"].keys[int.Parse(locale)];
+        string localeName = GameDataManager.start_up_json["app"]["lang"].keys[int.Parse(localeIndex)];
 
         // 選択している言語のシナリオが存在しない場合は、それを知らせるだけのポップアップを出す
         if (!System.IO.File.Exists(GameDataManager.GameDatas.GetScenarioPath(localeName)))

@@ -170,7 +170,7 @@ public class TurningPointPopup : TorsatoBasePopup {
 		m_pSoundMng.PlaySe ( SoundManager.eSe.Decide );
 		// シーンクローバー画面へ.
 		if (ChoseRoute != null) {
-			ChoseRoute(TurningPointPopup.eTurningPoint.ToAdvance, m_pLoveSelectData.GetNormalSelect());
+			ChoseRoute(eTurningPoint.ToAdvance, m_pLoveSelectData.GetNormalSelect());
 		}
 
 		//Tapjoy関連
