@@ -44,7 +44,6 @@ public class CharaImgCtrl : MonoBehaviour
 			this.EmotePlayerCom.mainTimelineLabel = state;
 			if(this.m_pImgList != null) this.m_pImgList.Clear();
 			this.m_pImgList = null;
-			return;
 		}
 
 		private void Update()
@@ -67,6 +66,5 @@ public class CharaImgCtrl : MonoBehaviour
 						if(this.m_sImgIndex > m_sImgCnt - 1) this.m_sImgIndex = 0;
 						this.ImgTex.mainTexture = this.m_pImgList[this.m_sImgIndex];
 				}
-				return;
 		}
 }

@@ -310,8 +310,8 @@ namespace Torsato.Adventure
 
 																				string file = elems[1].Split(':')[1];
 
-																				string anim_name = elems[2].Split(':')[1];
-																				string clone_count = elems[3].Split(':')[1];
+																				string body_name = elems[2].Split(':')[1];
+																				string state = elems[3].Split(':')[1];
 																				EmoteCharaData.AnimType anim_type = EmoteCharaData.AnimType.none;
 																				try{
 																				anim_type = (EmoteCharaData.AnimType)Enum.Parse(typeof(EmoteCharaData.AnimType), elems[4].Split(':')[1]);
@@ -326,7 +326,7 @@ namespace Torsato.Adventure
 																					}
 																				}
 
-																				EmoteCharaData charaData = new EmoteCharaData(file, anim_type, target_chara, anim_name, clone_count);
+																				EmoteCharaData charaData = new EmoteCharaData(file, anim_type, target_chara, body_name, state);
 																				ScriptDatas.Add(charaData);
 																			}
 																			else
@@ -904,7 +904,7 @@ namespace Torsato.Adventure
 			string texts = string.Empty;
 			for(int i = 0; i < select_list.Count; i++)
 			{
-				texts += string.Format("[{0}] {1}\n", i+1, (string)select_list[i].select_text);
+				texts += string.Format("[{0}] {1}\n", i+1, select_list[i].select_text);
 			}
 
 			return new TextData(string.Empty, texts.Remove(texts.Length - 1, 1));
@@ -915,12 +915,12 @@ namespace Torsato.Adventure
 		/// </summary>
 		public string GetLabel(int index)
 		{
-			return ((Select)select_list[index]).jump_label;
+			return select_list[index].jump_label;
 		}
 
 		public int GetGoodFeeling(int index)
 		{
-			return ((Select)select_list[index]).good_feeling;
+			return select_list[index].good_feeling;
 		}
 
 		public override string ToString()

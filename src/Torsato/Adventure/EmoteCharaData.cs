@@ -119,7 +119,7 @@ namespace Torsato.Adventure
 						{
 								this.m_pCharaImgCtrl.SetEmotePlayer(new List<byte[]>(m_pDataList.Values).ToArray(), this.state);
 								int ind = (int)this.anim_type;
-								if(0 < ind && ind < 19)
+								if(0 < ind && ind < (int)AnimType.MAX)
 								{
 										this.m_pCharaAnimator.SetTrigger(this.anim_type.ToString());
 								}
@@ -133,7 +133,6 @@ namespace Torsato.Adventure
 								this.m_pCharaImgCtrl = null;
 								Resources.UnloadUnusedAssets();
 						}
-						return;
 				}
 		}
 }

@@ -255,12 +255,12 @@ namespace Torsato.Message
 
 					JSONObject partnerMsgList = m_pMessageLogList[partnerActiveId];
 
-					PartnerMsgData msgData2 = null;
+					PartnerMsgData logMsgData = null;
 
 					string timeStr = string.Empty;
 
 					foreach(JSONObject data in partnerMsgList.list){
-						msgData2 = m_pMessageList[(int)data ["message_id"].n];
+						logMsgData = m_pMessageList[(int)data ["message_id"].n];
 					
 						if(null != data["message_time"]){
 							timeStr = data ["message_time"].str;
@@ -268,7 +268,7 @@ namespace Torsato.Message
 							timeStr = string.Empty;
 						}
 
-						createBalloon(TemplatePartnerBalloon, "partner_say", msgData2.message,timeStr);
+						createBalloon(TemplatePartnerBalloon, "partner_say", logMsgData.message,timeStr);
 
 						if(null != data["answer_time"]){
 							timeStr = data ["answer_time"].str;
@@ -276,7 +276,7 @@ namespace Torsato.Message
 							timeStr = string.Empty;
 						}
 
-						createBalloon(TemplateUserBalloon, "user_say", msgData2.answers[(int)data["answer_id"].n].AnswerText, timeStr, m_pReadImg, m_pNoReadImg, true);
+						createBalloon(TemplateUserBalloon, "user_say", logMsgData.answers[(int)data["answer_id"].n].AnswerText, timeStr, m_pReadImg, m_pNoReadImg, true);
 
 						if(null != data["reply_time"]){
 							timeStr = data ["reply_time"].str;
@@ -284,9 +284,9 @@ namespace Torsato.Message
 							timeStr = string.Empty;
 						}
 
-						createBalloon(TemplatePartnerBalloon, "partner_reply", msgData2.answers[(int)data["answer_id"].n].ResultText, timeStr);
+						createBalloon(TemplatePartnerBalloon, "partner_reply", logMsgData.answers[(int)data["answer_id"].n].ResultText, timeStr);
 
-						targetMsgId = msgData2.message_id;
+						targetMsgId = logMsgData.message_id;
 					}
 
 					// 選択したメッセージを足して新しい会話にする
@@ -497,7 +497,7 @@ namespace Torsato.Message
 					pos.y = m_fTargetPosY;
 				}
 
-				SelectContentsTra.localPosition = (Vector3)pos;
+				SelectContentsTra.localPosition = pos;
 			}
 
 			// Answer閉じるの続ける
@@ -515,7 +515,7 @@ namespace Torsato.Message
 					pos.y = m_fTargetPosY;
 				}
 				
-				SelectContentsTra.localPosition = (Vector3)pos;
+				SelectContentsTra.localPosition = pos;
 			}
 
 		}

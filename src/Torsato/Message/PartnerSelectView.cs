@@ -54,7 +54,7 @@ namespace Torsato.Message
 			}
 
 			// コンテンツ作成
-			int nBonusCount = messageData.list.Count;
+			int nPartnerCount = messageData.list.Count;
 
 			JSONObject partnerObj;
 
@@ -62,7 +62,7 @@ namespace Torsato.Message
 
 			PartnerContent partnerContent = null;
 
-			for (int i = 0; i < nBonusCount; ++i)
+			for (int i = 0; i < nPartnerCount; ++i)
 			{
 				partnerObj = messageData.list[i];
 				
