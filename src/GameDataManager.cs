@@ -280,10 +280,6 @@ public class GameDataManager {
 		}
 	}
 
-	/// <summary>
-	/// バージョンアップしたルートフォルダーを削除
-	/// ついでにバージョンアップしたルートIDを収集
-	/// </summary>
 	static bool IsInsideFolder(string baseDir, string path) {
 		try {
 			string root = System.IO.Path.GetFullPath(string.IsNullOrEmpty(baseDir) ? "." : baseDir);
@@ -295,6 +291,10 @@ public class GameDataManager {
 		}
 	}
 
+	/// <summary>
+	/// バージョンアップしたルートフォルダーを削除
+	/// ついでにバージョンアップしたルートIDを収集
+	/// </summary>
 	static IEnumerator route_version_check_and_delete_dir(JSONObject oldJson, JSONObject newJson, GameObject parent) {
 		yield return null;
 		string pLocalRoot = Application.persistentDataPath;
